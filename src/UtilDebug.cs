@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UtilDebug : MonoBehaviour
+{
+	public static void Log(string str)
+	{
+	}
+
+}
