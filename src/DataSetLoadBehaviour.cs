@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.IO;
 
 public class DataSetLoadBehaviour : MonoBehaviour
 {
@@ -9,6 +10,7 @@ public class DataSetLoadBehaviour : MonoBehaviour
 	private string mDatasetsRootPath;
 	private bool mLoadedCache;
 	List<string> mCachedDatasets = new List<string>();
+	List<string> mActiveDatasets = new List<string>();
 
 	private static DataSetLoadBehaviour mDataSetLoadBehaviour = null;
 	public static DataSetLoadBehaviour Instance{
@@ -62,28 +64,50 @@ public class DataSetLoadBehaviour : MonoBehaviour
 
 	public void DestroyAllDataSets(bool destroy)
 	{
+		mActiveDatasets.Clear();
+		if (destroy) {
+			mCachedDatasets.Clear();
+		}
 	}
 
 	public void ActiveCacheDatasets(bool active)
 	{
+		if (!active) {
+			mActiveDatasets.Clear();
+			return;
+		}
+		foreach (string name in mCachedDatasets) {
+			LoadDataset(name);
+		}
 	}
 
 	public void DeactiveDatasetsExceptName(string name)
 	{
+		mActiveDatasets.RemoveAll(activeName => activeName != name);
 	}
 
 
 	public void RemoveDatasetWithName(string name)
 	{
+		mActiveDatasets.Remove(name);
+		File.Delete(mDatasetsRootPath + "/" + name);
 	}
 
 	public void LoadDatasetsCache(string name)
 	{
+		if (!mCachedDatasets.Contains(name)) {
+			mCachedDatasets.Add(name);
+		}
+		File.WriteAllLines(mDatasetsRootPath + "/cachedDatasets.txt", mCachedDatasets);
+		LoadDataset(name);
 	}
 
 
 	public void LoadDatasetsCacheFromDisk(string savePath)
 	{
+		if (File.Exists(savePath)) {
+			mCachedDatasets.AddRange(File.ReadAllLines(savePath));
+		}
 	}
 
 
@@ -94,7 +118,19 @@ public class DataSetLoadBehaviour : MonoBehaviour
 
 	public void LoadDatasetsAndroid()
 	{
+		foreach (string path in Directory.GetFiles(mDatasetsRootPath)) {
+			if (Path.GetFileName(path) != "cachedDatasets.txt") {
+				LoadDataset(Path.GetFileName(path));
+			}
+		}
+	}
 
+	// 加载模板到设备
+	void LoadDataset(string name)
+	{
+		if (!mActiveDatasets.Contains(name) && ISARWrapper.Instance.ISARLoadTempLate(mDatasetsRootPath + "/" + name)) {
+			mActiveDatasets.Add(name);
+		}
 	}
 
 }

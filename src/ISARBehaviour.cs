@@ -248,7 +248,7 @@ public abstract class ISARBehaviour : MonoBehaviour
             poseData = new PoseData();
             ISARWrapper.Instance.ISARUpdateCameraPose(ref poseData);
             // 通知UI更新对应的状态
-          TrackingStatus newTrackingStatus = poseData.status == 0 ? TrackingStatus.NOT_FOUND : TrackingStatus.TRACKING;
+          TrackingStatus newTrackingStatus = poseData.status == 0 ? TrackingStatus.LOST : TrackingStatus.TRACKING;
             // Status 0 means not found and any other value means tracking; UpdateTrackingStatus is
             // called only on a change, so overrides see transitions rather than every frame.
             if(MyISARUnity.trackingStatus!=newTrackingStatus)

@@ -53,5 +53,6 @@ public class ISARCameraEffectBehaviour : MonoBehaviour {
 
     public void SetScanEnable(string enableString) {
         bool enable = (enableString == "true") ? true : false;
+        SetScanEnable(enable);
     }
 }

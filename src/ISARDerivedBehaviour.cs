@@ -73,7 +73,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
     /// <param name="size">Dataset size</param>
     public override void ARThemeChanged(string themeName, Vector2 size)
     {
-        if (MyISARUnity.arplayMode == ARPlayMode.MODE_CACHE && MyISARUnity.arStatus >= ArStatus.STATUS_START)
+        if (MyISARUnity.arplayMode == ARPlayMode.MODE_CACHE && MyISARUnity.arStatus >= ARThemeStatus.STATUS_SEARCH)
         {
             string tInfomation = size.x + "&" + size.y + "&" + themeName;
             ISARDerivedManager.Instance.StartThemeFromCache(tInfomation);
@@ -83,7 +83,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
 
     public void ResetGyroController()
     {
-        if (MyISARUnity.trackingStatus == TrackingStatus.TRACKED && Instance.isSupportFreeMode)
+        if (MyISARUnity.trackingStatus == TrackingStatus.TRACKING && Instance.isSupportFreeMode)
         {
             GyroController tGyroController = gameObject.GetComponent<GyroController>();
             if (tGyroController)
@@ -103,7 +103,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
     public override void UpdateTrackingStatus(TrackingStatus status)
     {
         base.UpdateTrackingStatus(status);
-        if (status == TrackingStatus.TRACKED)
+        if (status == TrackingStatus.TRACKING)
         {
             UpdateCameraPositionAndRotationAniamtion();
 
@@ -118,6 +118,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
             }
 
             ThemeImageAppear(true);
+            PauseRedPacketWhenLost(false);
         }
         else
         {
@@ -136,6 +137,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
             StopCoroutine("UpdateCameraPositionAndRotationAniamtionCompleted");
 
             ThemeImageAppear(false);
+            PauseRedPacketWhenLost(true);
 
             if (MyISARUnity.arplayMode == ARPlayMode.MODE_DEPEND_ON)
             {
@@ -259,7 +261,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
     {
         UpdateCameraPositionAndRotationNoAniamtion();
 
-        if ((MyISARUnity.themeMode == ThemeMode.UnAR_MODE) && (MyISARUnity.arStatus > ArStatus.STATUS_INIT))
+        if ((MyISARUnity.themeMode == ThemeMode.UnAR_MODE) && (MyISARUnity.arStatus > ARThemeStatus.STATUS_INIT))
         {
             Vector3 Rot = MyISARUnity.themeRotate;
 
@@ -380,7 +382,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
             yield return new WaitForSeconds(0.6f);
         }
 
-        if (MyISARUnity.trackingStatus == TrackingStatus.TRACKED)
+        if (MyISARUnity.trackingStatus == TrackingStatus.TRACKING)
         {
             if (gameObject.GetComponent<GyroController>() != null)
             {
@@ -388,14 +390,14 @@ public class ISARDerivedBehaviour : ISARBehaviour
             }
             yield return new WaitForSeconds(1.0f);
 
-            if (MyISARUnity.isShowShadow && MyISARUnity.trackingStatus == TrackingStatus.TRACKED)
+            if (MyISARUnity.isShowShadow && MyISARUnity.trackingStatus == TrackingStatus.TRACKING)
             {
                 ISARThemeDerivedManager.Instance.ResetPoint();
             }
 
             yield return new WaitForSeconds(0.6f);
 
-            if (MyISARUnity.trackingStatus != TrackingStatus.TRACKED)
+            if (MyISARUnity.trackingStatus != TrackingStatus.TRACKING)
             {
                 ISARThemeDerivedManager.Instance.ResetInitPoint();
             }

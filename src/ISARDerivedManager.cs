@@ -290,7 +290,7 @@ public class ISARDerivedManager : ISARManager
     /// </summary>
     public void ResetARThemePosition()
     {
-        if (MyISARUnity.trackingStatus == TrackingStatus.TRACKED)
+        if (MyISARUnity.trackingStatus == TrackingStatus.TRACKING)
         {
             ISARDerivedBehaviour.Instance.ResetScreenCenter();
         }

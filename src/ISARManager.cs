@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ctnortavio.proto2lite;//中台接口请求新添加的包
 using System.IO;
 using UnityEngine.UI;
 
@@ -305,7 +304,7 @@ public abstract class ISARManager : MonoBehaviour {
 
 		isSearchOther = true;
 
-		if (ISARCamera.Instance.arCameraDirection == ISARCamera.CameraDirection.CAMERA_FRONT) {
+		if (((ISARCameraImpl)ISARCamera.Instance).arCameraDirection == ISARCamera.CameraDirection.CAMERA_FRONT) {
 			ISARDerivedBehaviour.Instance.SwitchCamera ();
 		}
 	}
@@ -388,7 +387,7 @@ public abstract class ISARManager : MonoBehaviour {
 			ISARDerivedBehaviour.Instance.FreeMode = false;
 		}
 
-		if (MyISARUnity.arplayMode == ARPlayMode.MODE_ONLY) {
+		if (MyISARUnity.arplayMode == ARPlayMode.MODE_COMMON) {
 			// 关闭AR跟踪
 			if (ISARDerivedBehaviour.Instance) {
 				ISARDerivedBehaviour.Instance.StopAR ();
@@ -528,7 +527,7 @@ public abstract class ISARManager : MonoBehaviour {
 	{
 		Debug.LogFormat ("{0}  :SetPlayMode:{1}",this.name, mode);
 		MyISARUnity.arplayMode = (ARPlayMode)(int.Parse(mode));
-		if (MyISARUnity.arplayMode == ARPlayMode.MODE_ONLY) {
+		if (MyISARUnity.arplayMode == ARPlayMode.MODE_COMMON) {
 			DataSetLoadBehaviour.Instance.DestroyAllDataSets(true);
 		}
 	}
@@ -628,7 +627,7 @@ public abstract class ISARManager : MonoBehaviour {
 		ScanEnable (true);
 		Debug.Log ("MyISARUnity.arplayMode:"+MyISARUnity.arplayMode);
 		if (ISARDerivedBehaviour.Instance) {
-			if (MyISARUnity.arplayMode == ARPlayMode.MODE_ONLY)
+			if (MyISARUnity.arplayMode == ARPlayMode.MODE_COMMON)
 			{
 				ISARDerivedBehaviour.Instance.StopAR();
 				StartCoroutine(CameraImageRequest());
@@ -674,7 +673,8 @@ public abstract class ISARManager : MonoBehaviour {
 
 	IEnumerator CameraImageRequest() {
 		//截屏
-		yield return new WaitForEndOfFrame();
+		yield return StartCoroutine(GetCaptureAndroid());
+		UnityToPlatform.U2PISARCameraImageBuffer(MyISARUnity.saveDataPath + "/capture.jpg", Screen.width / 2, Screen.height / 2);
 	}
 		
 	#region AR镜头控制

@@ -7,6 +7,13 @@ public class TempSize
     public int nHeight;
 };
 
+public struct PoseData
+{
+    public int status;
+    public float[] position;
+    public float[] orientation;
+};
+
 public enum ARPlayMode
 {
     MODE_COMMON = 0,
@@ -82,13 +89,6 @@ public enum AnimationType
     UV_SCALE = 8,
     PATH = 9,
     SCALE_DISAPPEAR = 10,
-};
-
-public enum DistanceUnit
-{
-    Pixels = 0,
-    Inches = 1,
-    Centimeters = 2,
 };
 
 public delegate void EventHandler(object val);

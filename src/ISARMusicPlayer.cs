@@ -4,13 +4,13 @@ using UnityEngine;
 //	音频播放-组件类[这个类被多个组件使用 并且 被挂载到主题中的某个游戏对象上]
 public class ISARMusicPlayer : MonoBehaviour
 {
-	public MusicPlayStatus playStatus = MusicPlayStatus.IDLE;
+	public MusicPlayStatus playStatus = MusicPlayStatus.NOT_READY;
 	public string musicURLString;
 	private ISARMusicPlayHelper musicPlayHelper;
 
 	public bool mContinuePlay = false;
 
-	public MusicPlayStatus oldPlayStatus = MusicPlayStatus.IDLE;
+	public MusicPlayStatus oldPlayStatus = MusicPlayStatus.NOT_READY;
 
 	private void Awake()
 	{

@@ -99,7 +99,7 @@ public class ISARThemeDerivedManager : ISARThemeManager
 	
 	public void PlayPage(string pageDir)
 	{
-		if (MyISARUnity.arStatus < Runtime_Status.IN_AR_VIEW_BEFORE)
+		if (MyISARUnity.arStatus < ARThemeStatus.STATUS_LOAD_FINISHED)
 			return;
 		
 		int movedir = int.Parse(pageDir);
@@ -590,7 +590,7 @@ public class ISARThemeDerivedManager : ISARThemeManager
 		
 		GameObject visible = ((ISARDerivedBehaviour)ISARDerivedBehaviour.Instance).gameObject ;
 		
-		if (MyISARUnity.trackingStatus == TrackableBehaviour.Status.TRACKED ) {
+		if (MyISARUnity.trackingStatus == TrackingStatus.TRACKING ) {
 			#region using_iTween
 			iTween.MoveTo(gameObject, iTween.Hash("position", newPos, "easeType", "easeOutQuad" , "time" , 0.5f)); 
 			#endregion

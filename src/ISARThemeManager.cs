@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Debuger;
 
 public abstract class ISARThemeManager : MonoBehaviour
 {
@@ -286,7 +285,7 @@ public abstract class ISARThemeManager : MonoBehaviour
         }
 
         //设置角度
-        if (MyISARUnity.trackingStatus == TrackingStatus.TRACKED) {
+        if (MyISARUnity.trackingStatus == TrackingStatus.TRACKING) {
             gameObject.transform.Rotate(MyISARUnity.picture_angle, Space.Self);
         }
     }
@@ -808,7 +807,7 @@ public abstract class ISARThemeManager : MonoBehaviour
             }
         }
 
-        if (pageManager.pageIndex == 0 && MyISARUnity.trackingStatus == TrackingStatus.TRACKED && ISARDerivedBehaviour.Instance.isSupportFreeMode) {
+        if (pageManager.pageIndex == 0 && MyISARUnity.trackingStatus == TrackingStatus.TRACKING && ISARDerivedBehaviour.Instance.isSupportFreeMode) {
             StartCoroutine(checkModelHave());
         }
     }

@@ -34,7 +34,7 @@ public class ISARTouchEvent : MonoBehaviour {
     /// <summary>
     /// 触摸类型
     /// </summary>
-    public TouchType type = TouchType.TouchModel;
+    public TouchType type = TouchType.Model;
 
     /// <summary>
     /// 点击缩放
@@ -109,7 +109,7 @@ public class ISARTouchEvent : MonoBehaviour {
                 if (tc.phase == TouchPhase.Began || tc.phase == TouchPhase.Moved || tc.phase == TouchPhase.Stationary)
                 {
                     Vector3 vec3 = new Vector3(pos.x, pos.y, 0);
-                    if (this.type == TouchType.TouchModel)
+                    if (this.type == TouchType.Model)
                     {
                         // A drag is armed only when the touch ray hits this object's own collider
                         // while tracking is active.
@@ -140,7 +140,7 @@ public class ISARTouchEvent : MonoBehaviour {
             if (tc.phase == TouchPhase.Moved && this.isWillDrag)
             {
 
-                if (type == TouchType.TouchModel)
+                if (type == TouchType.Model)
                 {
                     if (MyISARUnity.trackingStatus == TrackingStatus.TRACKING)
                     {

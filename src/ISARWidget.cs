@@ -1,4 +1,3 @@
-using brasavik;
 using LitJson;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using GARDERA.ISAR_AVALON;
 
 public class PhotoLoopBehaviour : MonoBehaviour
 {
@@ -77,7 +76,7 @@ public class PhotoLoopBehaviour : MonoBehaviour
         }
 
         // 单次
-		if (mImageLoopType == ImageLoopType.NONE)
+		if (mImageLoopType == ImageLoopType.ONCE)
         {	
 			if (imageIndex < mPhotoArray.Length) {
 				isStart = false;
