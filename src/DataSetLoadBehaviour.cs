@@ -45,7 +45,7 @@ public class DataSetLoadBehaviour : MonoBehaviour
 				
 				for (int i = 0; i < patternCountToRemove; i++){
 					
-					string datasetName = mCachedDatasets[i];
+					string datasetName = mCachedDatasets[0];
 
 					RemoveDatasetWithName(datasetName);
 					mCachedDatasets.RemoveAt(0);

@@ -117,7 +117,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
                 ISARThemeDerivedManager.Instance.EnableModelShadow(false);
             }
 
-            ThemeImageAppear(true);
+            ThemeImageAppear(false);
             PauseRedPacketWhenLost(false);
         }
         else
@@ -136,7 +136,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
 
             StopCoroutine("UpdateCameraPositionAndRotationAniamtionCompleted");
 
-            ThemeImageAppear(false);
+            ThemeImageAppear(true);
             PauseRedPacketWhenLost(true);
 
             if (MyISARUnity.arplayMode == ARPlayMode.MODE_DEPEND_ON)

@@ -160,7 +160,7 @@ public abstract class ISARManager : MonoBehaviour {
     {
 		Debug.LogFormat ("{0}  :StartThemeFromCache",this.name);
 		StopCoroutine("StartThemeFromCacheAsync");
-		StartCoroutine(StartThemeFromCacheAsync(themeInfo));
+		StartCoroutine("StartThemeFromCacheAsync", themeInfo);
 	}
 
     /// <summary>
@@ -637,7 +637,7 @@ public abstract class ISARManager : MonoBehaviour {
 				// 开启AR跟踪
 				ISARDerivedBehaviour.Instance.StartAR();
 				DataSetLoadBehaviour.Instance.ActiveCacheDatasets(true);
-				StartCoroutine(DetectLocalDataset());
+				StartCoroutine("DetectLocalDataset");
 			}
 		}
 	}
@@ -650,7 +650,7 @@ public abstract class ISARManager : MonoBehaviour {
 		// 关闭AR跟踪
 		ISARDerivedBehaviour.Instance.StopAR();
 		DataSetLoadBehaviour.Instance.ActiveCacheDatasets(false);
-		StopCoroutine(DetectLocalDataset());
+		StopCoroutine("DetectLocalDataset");
 	}
 
 	/*

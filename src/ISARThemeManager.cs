@@ -204,7 +204,7 @@ public abstract class ISARThemeManager : MonoBehaviour
 
         if (isPreparePaging) {	//自动翻页
             isPreparePaging = false;
-            StartCoroutine(SetUpAutoPaging());
+            StartCoroutine("SetUpAutoPaging");
         }
     }
 

@@ -58,6 +58,11 @@ public class ModelMouseClick : MouseClick
                 // Components are added only once, because touchEvent stays set afterwards, and
                 // only when the hierarchy has at least one renderer; any existing collider is
                 // replaced by a BoxCollider.
+                // A copy of a model has them already.
+                if (this.touchEvent == null)
+                {
+                    this.touchEvent = this.gameObject.GetComponent<ISARTouchEvent>();
+                }
                 if (this.touchEvent == null && componentsInChildren.Length >= 1)
                 {
                     this.touchEvent = this.gameObject.AddComponent<ISARTouchEvent>();

@@ -161,7 +161,15 @@ static class Program
 			Texture texture = renderer.sharedMaterial != null ? renderer.sharedMaterial.mainTexture : null;
 			if (texture == null) text.Append(" tex=none");
 			else text.Append(" tex=").Append(texture.name.Length > 0 ? texture.name : "(unnamed)").Append(' ').Append(texture.width).Append('x').Append(texture.height);
+			Color color = renderer.sharedMaterial != null ? renderer.sharedMaterial.color : Color.white;
+			if (color != Color.white) text.Append(" color=(").Append(Format(color.r)).Append(", ").Append(Format(color.g)).Append(", ").Append(Format(color.b)).Append(", ").Append(Format(color.a)).Append(')');
 			if (!renderer.enabled) text.Append(" (renderer off)");
+		}
+		Animation animation = transform.GetComponent<Animation>();
+		if (animation != null)
+		{
+			foreach (AnimationState state in animation)
+				if (animation.IsPlaying(state.name)) text.Append(" anim=").Append(state.name).Append(' ').Append(animation.wrapMode);
 		}
 		TextMesh textMesh = transform.GetComponent<TextMesh>();
 		if (textMesh != null) text.Append(" text=\"").Append(textMesh.text).Append('"');

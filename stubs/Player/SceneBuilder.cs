@@ -86,7 +86,9 @@ static class SceneBuilder
 		light.transform.parent = arCamera.transform;
 		light.AddComponent<Light>().type = LightType.Directional;
 		arCamera.AddComponent<ISARDerivedBehaviour>();
-		arCamera.AddComponent<ISARDerivedManager>();
+		ISARDerivedManager manager = arCamera.AddComponent<ISARDerivedManager>();
+		manager.soundEffectList.Add(AudioClip.Create("RecognitionSound", 1, 1, 44100, false));
+		manager.soundEffectList.Add(AudioClip.Create("DefaultSound", 1, 1, 44100, false));
 
 		GameObject background = new GameObject("CameraBackground");
 		Camera backgroundCamera = background.AddComponent<Camera>();

@@ -24,8 +24,11 @@ namespace com.unity3d.player
 		}
 
 		public void ISARWeatherDeviceStatusUpdate(bool horizontal) { AndroidLog.Print(nameof(ISARWeatherDeviceStatusUpdate), horizontal); }
-		public void ISARVideoRecordStarted() { AndroidLog.Print(nameof(ISARVideoRecordStarted)); }
-		public void ISARVideoRecordComplete() { AndroidLog.Print(nameof(ISARVideoRecordComplete)); }
+		// The app lets no video play full screen while the screen is recorded.
+		bool recording;
+
+		public void ISARVideoRecordStarted() { AndroidLog.Print(nameof(ISARVideoRecordStarted)); recording = true; }
+		public void ISARVideoRecordComplete() { AndroidLog.Print(nameof(ISARVideoRecordComplete)); recording = false; }
 		public void ISARWeatherDataDownloadCompleted() { AndroidLog.Print(nameof(ISARWeatherDataDownloadCompleted)); }
 		public void ISARWeatherMoveUI(bool isRightDirection) { AndroidLog.Print(nameof(ISARWeatherMoveUI), isRightDirection); }
 		public void ISARUIButtonsAppear(string buttonsData) { AndroidLog.Print(nameof(ISARUIButtonsAppear), buttonsData); }
@@ -56,7 +59,7 @@ namespace com.unity3d.player
 		public bool ISARIsVideoAllowFullScreen()
 		{
 			AndroidLog.Print(nameof(ISARIsVideoAllowFullScreen));
-			return true;
+			return !recording;
 		}
 
 		public byte[] ISARDrawCustomImage(int shape, float r, float g, float b, int type, int width, int height)

@@ -18,7 +18,7 @@ namespace UnityEngine
 		public AnimationClip clip { get; private set; }
 	}
 
-	public class Animation : Behaviour
+	public class Animation : Behaviour, System.Collections.IEnumerable
 	{
 		List<AnimationState> states = new List<AnimationState>();
 		AnimationState current;
@@ -43,6 +43,8 @@ namespace UnityEngine
 		}
 
 		public int GetClipCount() { return states.Count; }
+
+		public System.Collections.IEnumerator GetEnumerator() { return states.GetEnumerator(); }
 
 		AnimationState State(string name) { return states.Find(s => s.name == name); }
 

@@ -32,7 +32,7 @@ namespace UnityEngine
 
 	// The bundle bytes are a zip; each entry at its root is one asset, named by the entry name:
 	// .png/.jpg/.jpeg/.tga/.bmp -> Texture2D (8x8 if undecodable, as WWW.texture), .txt/.bytes -> TextAsset, .json -> a placeholder GameObject
-	// {"name":"..", "materials":["a",..], "animations":["clip",..], "children":[{same shape},..]}. Other entries are skipped.
+	// {"name":"..", "materials":["a",..], "animations":["clip",..], "audio":"clip", "children":[{same shape},..]}. Other entries are skipped.
 	public class AssetBundle : Object
 	{
 		readonly List<KeyValuePair<string, Object>> assets = new List<KeyValuePair<string, Object>>();
@@ -112,6 +112,8 @@ namespace UnityEngine
 				foreach (JsonElement c in v.EnumerateArray())
 					a.AddClip(new AnimationClip { name = c.GetString() }, c.GetString());
 			}
+			if (desc.TryGetProperty("audio", out v))
+				go.AddComponent<AudioSource>().clip = AudioClip.Create(v.GetString(), 44100, 1, 44100, false);
 			if (desc.TryGetProperty("children", out v))
 				foreach (JsonElement c in v.EnumerateArray())
 					Placeholder(c, "New Game Object").transform.SetParent(go.transform);

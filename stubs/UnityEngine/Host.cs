@@ -84,7 +84,25 @@ namespace UnityEngine
 		}
 
 		public static void SetScreen(int width, int height) { Screen.Set(width, height, true); }
-		public static void SetTouches(params Touch[] touches) { Input.touchList = touches ?? new Touch[0]; }
+		// As Unity's mouse simulation: the first touch is the mouse; OnMouseDown to the collider it begins on, OnMouseUp when it ends.
+		public static void SetTouches(params Touch[] touches)
+		{
+			Input.touchList = touches ?? new Touch[0];
+			if (Input.touchList.Length == 0) return;
+			Touch touch = Input.touchList[0];
+			Input.mouse = touch.position;
+			RaycastHit hit;
+			if (touch.phase == TouchPhase.Began && Camera.main != null && Physics.Raycast(Camera.main.ScreenPointToRay(touch.position), out hit))
+				MouseDown(pressed = hit.collider.gameObject);
+			else if ((touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) && pressed != null)
+			{
+				MouseUp(pressed);
+				pressed = null;
+			}
+		}
+
+		static GameObject pressed;
+
 		public static void SetGyroAttitude(Quaternion attitude) { Input.gyro.SetAttitude(attitude); }
 		public static void SetMousePosition(Vector3 position) { Input.mouse = position; }
 		public static void MouseDown(GameObject target) { OpenFrame(); Engine.SendToAll(target, "OnMouseDown", null); }
