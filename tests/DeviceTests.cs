@@ -7,11 +7,6 @@ public class DeviceTests
 {
 	const string Camera = "ISARCamera active pos=(0.0, -2.0, -1.0) scale=(1.0, 1.0, 1.0) rot=(270.0, 270.0, 0.0)";
 
-	static string[] Lines(params object[] parts)
-	{
-		return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
-	}
-
 	// The camera image handed to the app: a JPEG at the path printed, half the screen's size.
 	static void AssertImageHandedOver(string output)
 	{
@@ -89,7 +84,7 @@ public class DeviceTests
 	public void ThemeImageShowsWhileTheTargetIsLostAndHidesWhileItIsFound()
 	{
 		string theme = Themes.Theme().Replace("\"height\":480.0", "\"height\":480.0,\"no_animation\":0");
-		string output = PlayerRun.Run(Lines("ISARCamera SetPlayMode 1", "ISARCamera StartSearch", Themes.Load(theme),
+		string output = PlayerRun.Run(Themes.Lines("ISARCamera SetPlayMode 1", "ISARCamera StartSearch", Themes.Load(theme),
 			"scene", "pose 0 0 1 0 0 0 1", "scene", "lost", "scene"));
 		Assert.Equal(new[] { "active", "inactive", "active" },
 			Regex.Matches(output, @"
@@ -101,7 +96,7 @@ public class DeviceTests
 	{
 		string[] names = "abcdefghijk".Select(c => c + ".dat").ToArray();
 		string folder = Themes.Folder(names.Select(n => n + "=x").ToArray());
-		string output = PlayerRun.Run(Lines("CameraBackground SetAddExternalSearchDir " + folder, "ISARCamera SetPlayMode 1",
+		string output = PlayerRun.Run(Themes.Lines("CameraBackground SetAddExternalSearchDir " + folder, "ISARCamera SetPlayMode 1",
 			names.Select(n => "CameraBackground LoadTemplate " + n).ToArray()));
 		Assert.Contains("android: loadARTemplate(" + folder + "/k.dat)", output);
 		Assert.Equal(names.Skip(1), File.ReadAllLines(Path.Combine(folder, "cachedDatasets.txt")));
@@ -111,7 +106,7 @@ public class DeviceTests
 	[Fact]
 	public void FreeModeTurnsTheCameraWithTheDeviceWhileTheTargetIsFound()
 	{
-		string output = PlayerRun.Run(Lines("ISARCamera ARThemeIsSupportFreeMode true", "ISARCamera SetPlayMode 1", "ISARCamera StartSearch",
+		string output = PlayerRun.Run(Themes.Lines("ISARCamera ARThemeIsSupportFreeMode true", "ISARCamera SetPlayMode 1", "ISARCamera StartSearch",
 			"pose 0 0 1 0 0 0 1", Themes.Load(Themes.Theme(Themes.Page("page1", Themes.Image("image1")))),
 			"gyro 0 0.7071068 0 0.7071068", "scene", "lost", "wait 0.1", "gyro 0 0 0 1", "scene"));
 		Assert.Equal(2, Regex.Matches(output, @"ISARCamera active pos=\(0\.0, -1\.0, -?0\.0\) .* rot=\(0\.0, 270\.0, 90\.0\)").Count);
@@ -132,7 +127,7 @@ public class DeviceTests
 	public void PauseReleasesTheCameraStopsRecordingAndPausesMusicAndResumeReopensThem()
 	{
 		string music = Themes.Widget("music1", 7, "\"md5\":\"song.mp3\",\"single_page\":1,\"auto_play\":1");
-		string output = PlayerRun.Run(Lines(Themes.Load(Themes.Theme(Themes.Page("page1", music)), Themes.Folder("song.mp3=mp3")),
+		string output = PlayerRun.Run(Themes.Lines(Themes.Load(Themes.Theme(Themes.Page("page1", music)), Themes.Folder("song.mp3=mp3")),
 			"ISARCamera SwitchCamera", "wait 0.2", "CameraBackground StartScreenRecording", "pause", "wait 1", "resume", "wait 0.1"));
 		Assert.Contains("> pause\nandroid: arcameraDeinitCamera()\nandroid: ISARUnityPaused(1)\nandroid: ISARVideoRecordComplete()\nandroid: PauseMusic()\n> wait 1\n> resume\n"
 			+ "android: arcameraInitCamera(1)\nandroid: arcameraStart()\nandroid: ISARUnityPaused(0)\nandroid: PlayMusic()\nandroid: ISARThemeStatus(-1)", output);

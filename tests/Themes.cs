@@ -50,9 +50,12 @@ static class Themes
 		};
 	}
 
-	public static string[] Lines(string[] first, params string[] more)
+	/// <summary>
+	/// Player lines from lines and arrays of lines, in order.
+	/// </summary>
+	public static string[] Lines(params object[] parts)
 	{
-		return first.Concat(more).ToArray();
+		return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
 	}
 
 	/// <summary>

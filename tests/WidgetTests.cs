@@ -21,18 +21,13 @@ public class WidgetTests
 			+ ",\"start\":[" + start + "],\"end\":[" + end + "]}]}";
 	}
 
-	static string[] Lines(params object[] parts)
-	{
-		return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
-	}
-
 	static readonly string[] Pinch = { "touch began 300 640 began 420 640", "touch moved 290 640 moved 430 640", "touch moved 250 640 moved 470 640",
 		"touch ended 250 640 ended 470 640" };
 
 	// A press at (x, 569) held for the frames given, then a swipe up.
 	static string[] PressAndSwipe(int hold, int x)
 	{
-		return Lines("touch began " + x + " 569", Enumerable.Repeat("touch stationary " + x + " 569", hold).ToArray(),
+		return Themes.Lines("touch began " + x + " 569", Enumerable.Repeat("touch stationary " + x + " 569", hold).ToArray(),
 			"touch moved " + x + " 640", "touch moved " + x + " 740", "touch moved " + x + " 869", "touch ended " + x + " 869", "wait 1");
 	}
 
@@ -65,7 +60,7 @@ public class WidgetTests
 		string theme = Themes.Theme(Themes.Page("page1", Themes.Image("link1", extra: "\"action\":{\"type\":1,\"url\":\"http://example.com\"}"),
 			Themes.Image("trigger1", extra: "\"action\":{\"type\":11,\"triggers\":[" + Anim("image2", 1, "0,0,0", "100,0,0") + "]}"),
 			Themes.Image("jump1", extra: "\"action\":{\"type\":15,\"page_index\":\"page2\"}"), Hidden("image2")), Themes.Page("page2", Themes.Image("image3")));
-		string output = PlayerRun.Run(Lines(Themes.Load(theme), "tap link1", "tap trigger1", "wait 1.5", "scene", "tap jump1", "wait 2"));
+		string output = PlayerRun.Run(Themes.Lines(Themes.Load(theme), "tap link1", "tap trigger1", "wait 1.5", "scene", "tap jump1", "wait 2"));
 		Assert.Contains("android: ISARTouchAction({\"type\":1,\"url\":\"http://example.com\"})", output);
 		Assert.Matches(@"    image2 active pos=\(31\.25, 0\.0, 0\.0\) .*\n      ImageWidget\(Clone\) active", output);
 		Assert.Contains("> tap jump1\n> wait 2\nandroid: ISARThemeUpdatePageTo(1)", output);
@@ -77,7 +72,7 @@ public class WidgetTests
 		string button = "{\"id\":\"b1\",\"action\":{\"type\":11,\"triggers\":[" + Anim("image1", 1, "0,0,0", "0,0,64") + "]}}";
 		string page = Themes.Page("page1", Hidden("image1"), Hidden("image2"));
 		string theme = Themes.Theme(page.Substring(0, page.Length - 1) + ",\"fixed_buttons\":[" + button + "]}");
-		string output = PlayerRun.Run(Lines(Themes.Load(theme), "ARTheme(Clone) FloatButtonsPress b1",
+		string output = PlayerRun.Run(Themes.Lines(Themes.Load(theme), "ARTheme(Clone) FloatButtonsPress b1",
 			"ARTheme(Clone) TriggerAction {\"triggers\":[" + Anim("image2", 3, "0,0,0", "0,90,0") + "]}", "wait 1.5", "scene"));
 		Assert.Contains("android: ISARUIButtonsAppear([" + button + "])", output);
 		Assert.Contains("    image1 active pos=(0.0, 0.0, 20.0) scale=(1.0, 1.0, 1.0) rot=(0.0, 0.0, 0.0)", output);
@@ -90,7 +85,7 @@ public class WidgetTests
 		string theme = Themes.Theme(Themes.Page("page1", Themes.Widget("custom1", 5, "\"tip_text\":\"Hi\",\"action\":{\"type\":0,\"url\":\"tel:1\"}"),
 			Themes.Widget("shape1", 6, "\"radius\":4"), Themes.Widget("text1", 9, "\"label\":\"Hello\",\"font_size\":20"),
 			Themes.Widget("nowidgets1", 5, "\"no_animation\":1"), Themes.Widget("music1", 7, "\"md5\":\"song\",\"single_page\":1")));
-		string output = PlayerRun.Run(Lines(Themes.Load(theme, Themes.Folder(Themes.ImageMd5, "song=x")), "scene", "tap nowidgets1", "wait 1"));
+		string output = PlayerRun.Run(Themes.Lines(Themes.Load(theme, Themes.Folder(Themes.ImageMd5, "song=x")), "scene", "tap nowidgets1", "wait 1"));
 		foreach (string call in new[] { "ISARCustomControlImage(320, 160, true, 0, Hi, 0,", "ISARDrawShapeControl(320, 160, 4,",
 			"ISARDrawTextControl(Hello, 20, 320, 160,", "ISARDrawNoWidgets(320, 160, [1, 0.83137256, 0.3882353],", "ISARCustomMusicImage(320, 160, 160," })
 			Assert.Contains("android: " + call, output);
@@ -101,7 +96,7 @@ public class WidgetTests
 	[Fact]
 	public void ModelIsPlacedAndDraggedPinchedAndTurnedOnceAGesture()
 	{
-		string output = PlayerRun.Run(Lines(Tracked, Themes.Load(Model(), ModelFolder()), "ISARCamera ARThemeIsSupportMove true",
+		string output = PlayerRun.Run(Themes.Lines(Tracked, Themes.Load(Model(), ModelFolder()), "ISARCamera ARThemeIsSupportMove true",
 			"ISARCamera ARThemeIsSupportScale true", "ISARCamera ARThemeIsSupportRotate true", "scene", "touch began 100 569", "touch moved 140 569", "touch ended 140 569",
 			"touch began 320 569", "touch moved 330 569", "touch moved 340 580", "touch ended 340 580", Pinch, "wait 1", "scene"));
 		Assert.Matches(@"    model1 active pos=\(0\.0, 0\.0, 0\.0\) scale=\(9\.344, 9\.344, 9\.344\) .*\n      robot\(Clone\) active pos=\(0\.0, 0\.0, 0\.0\) scale=\(1\.0, 1\.0, 1\.0\).*\n        body", output);
@@ -111,7 +106,7 @@ public class WidgetTests
 	[Fact]
 	public void LongPressOnTheModelLocksPageSwipeWhileDragging()
 	{
-		string output = PlayerRun.Run(Lines(Tracked, Themes.Load(Model(), ModelFolder()), "ISARCamera SetIsSupportPaging true",
+		string output = PlayerRun.Run(Themes.Lines(Tracked, Themes.Load(Model(), ModelFolder()), "ISARCamera SetIsSupportPaging true",
 			"ISARCamera ARThemeIsSupportMove true", PressAndSwipe(40, 320), "scene", PressAndSwipe(0, 100)));
 		Assert.Contains("android: ISARVibrationHandler()", output);
 		Assert.Matches(@"      robot\(Clone\) active pos=\(0\.0, 0\.0, -19\.548\)(.*\n)+android: ISARThemeUpdatePageTo\(1\)", output);
@@ -122,7 +117,7 @@ public class WidgetTests
 	public void ModelTexturesChangeByTapsInTurnAndTheAppChangesThemAndPlaysItsAnimation()
 	{
 		string change = Themes.Image("image1", extra: "\"action\":{\"type\":17,\"widget_id\":\"model1\",\"select_materials\":[{\"Skin\":\"tex_a\"},{\"Skin\":\"tex_b\"}]}");
-		string output = PlayerRun.Run(Lines(Tracked, Themes.Load(Model(change), ModelFolder()), "tap image1", "scene", "tap image1", "scene",
+		string output = PlayerRun.Run(Themes.Lines(Tracked, Themes.Load(Model(change), ModelFolder()), "tap image1", "scene", "tap image1", "scene",
 			"ARTheme(Clone) PlayModelActionWithTextureChange {\"widget_id\":\"model1\",\"select_material\":{\"Skin\":\"tex_a\"}}",
 			"ARTheme(Clone) PlayModelActionWithAnimation {\"widget_id\":\"model1\",\"select_animation\":0,\"looptype\":1}", "wait 2", "scene"));
 		Assert.Equal(new[] { "tex_a", "tex_b", "tex_a" }, Regex.Matches(output, @"        skin active .* tex=(\w+) 64x32").Select(m => m.Groups[1].Value));
@@ -132,8 +127,8 @@ public class WidgetTests
 	[Fact]
 	public void ThemeMovesScalesAndTurnsOnlyWhereAllowedAndResetsToTheCentreOnceFound()
 	{
-		string[] gestures = Lines("touch began 320 569", "touch moved 360 600", "touch moved 420 700", "touch ended 420 700", Pinch, "wait 1", "scene");
-		string output = PlayerRun.Run(Lines(Tracked.Take(2).ToArray(), Themes.Load(Themes.Theme(Themes.Page("page1", Themes.Image("image1")))), gestures,
+		string[] gestures = Themes.Lines("touch began 320 569", "touch moved 360 600", "touch moved 420 700", "touch ended 420 700", Pinch, "wait 1", "scene");
+		string output = PlayerRun.Run(Themes.Lines(Tracked.Take(2).ToArray(), Themes.Load(Themes.Theme(Themes.Page("page1", Themes.Image("image1")))), gestures,
 			"ISARCamera ARThemeIsSupportMove true", "ISARCamera ARThemeIsSupportScale true", "ISARCamera ARThemeIsSupportRotate true", gestures,
 			"ISARCamera ResetARThemePosition", "pose 0 0 600 0 0 0 1", "wait 2", "scene", "ISARCamera ResetARThemePosition", "wait 1", "scene"));
 		Assert.Contains("ARTheme(Clone) active pos=(0.0, 0.0, 0.0) scale=(1.0, 1.0, 1.0) rot=(0.0, 0.0, 0.0)", output);
@@ -145,7 +140,7 @@ public class WidgetTests
 	[Fact]
 	public void LongPressOnTheThemeOrSetMovePageStateLocksPaging()
 	{
-		string output = PlayerRun.Run(Lines(Themes.Load(Themes.Theme(Themes.Page("page1", Themes.Image("image1")), Themes.Page("page2", Themes.Image("image2")))),
+		string output = PlayerRun.Run(Themes.Lines(Themes.Load(Themes.Theme(Themes.Page("page1", Themes.Image("image1")), Themes.Page("page2", Themes.Image("image2")))),
 			"ISARCamera SetIsSupportPaging true", PressAndSwipe(40, 320), "ARTheme(Clone) SetMovePageState false", PressAndSwipe(0, 320),
 			"ARTheme(Clone) SetMovePageState true", PressAndSwipe(0, 320)));
 		Assert.Contains("android: ISARVibrationHandler()", output);
@@ -159,7 +154,7 @@ public class WidgetTests
 		string image = "ARTheme(Clone) ShowWatchImage {\"width\":64,\"height\":32,\"icon\":\""
 			+ System.Convert.ToBase64String(File.ReadAllBytes(Path.Combine(PlayerRun.Example, "resources", Themes.ImageMd5))) + "\"}";
 		string theme = Themes.Theme(Themes.Page("page1", Themes.Image("watch1", extra: "\"action\":{\"type\":20}")));
-		string output = PlayerRun.Run(Lines(Themes.Load(theme), image, "wait 1", image, "wait 1", "scene", "tap watch1"));
+		string output = PlayerRun.Run(Themes.Lines(Themes.Load(theme), image, "wait 1", image, "wait 1", "scene", "tap watch1"));
 		Assert.Contains("android: ISARGetWatchComponentData()", output);
 		Assert.Matches(@"     active pos=\(-5\.0, 1\.0, 74\.0\) .*\n.*\n        DialogPlane active .* scale=\(20\.0, 10\.0, 1\.0\) .* 64x32\n"
 			+ @"     active pos=\(-5\.0, 1\.0, 42\.0\) .*\n.*\n        DialogPlane active .* 64x32\n     inactive", output);

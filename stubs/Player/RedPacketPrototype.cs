@@ -10,7 +10,7 @@ public static class RedPacketPrototype
 		bool creating = Host.CreatingAssets;
 		Host.CreatingAssets = true;
 
-		GameObject root = Plane("RedPacketWidget", null);
+		GameObject root = SceneBuilder.Plane("RedPacketWidget");
 		root.tag = "RedPacket";
 		root.AddComponent<MeshCollider>();
 		root.AddComponent<MouseClick>();
@@ -26,8 +26,8 @@ public static class RedPacketPrototype
 		box.isTrigger = true;
 		CircleController controller = circle.AddComponent<CircleController>();
 		controller.colliderCicle = circle;
-		controller.circleR = Plane("CircleR", circle.transform);
-		controller.circleBig = Plane("CircleBig", circle.transform);
+		controller.circleR = SceneBuilder.Plane("CircleR", circle.transform);
+		controller.circleBig = SceneBuilder.Plane("CircleBig", circle.transform);
 		for (int i = 0; i < 6; i++)
 			controller.circlImgList.Add(new Texture2D(64, 64, TextureFormat.RGBA32, false) { name = "Circle" + i });
 		foreach (string name in new[] { "HitRedPacket", "HitCharm", "HitBomb" })
@@ -41,13 +41,5 @@ public static class RedPacketPrototype
 
 		Host.CreatingAssets = creating;
 		return root;
-	}
-
-	static GameObject Plane(string name, Transform parent)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null) go.transform.parent = parent;
-		go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture")) { name = name };
-		return go;
 	}
 }

@@ -102,7 +102,7 @@ static class SceneBuilder
 	}
 
 	// A plane (Unity's 10x10 plane mesh) whose renderer has a material of its own and no texture.
-	static GameObject Plane(string name, Transform parent = null)
+	internal static GameObject Plane(string name, Transform parent = null)
 	{
 		GameObject go = new GameObject(name);
 		if (parent != null) go.transform.parent = parent;

@@ -134,17 +134,7 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
-			bool received = false;
-			if (activeInHierarchy)
-				foreach (Component c in components.ToArray())
-				{
-					MonoBehaviour b = c as MonoBehaviour;
-					object[] args = null;
-					System.Reflection.MethodInfo m = b == null ? null : Engine.Pick(b.GetType(), methodName, value, out args);
-					if (m == null) continue;
-					received = true;
-					Engine.Call(b, m, args);
-				}
+			bool received = Engine.SendToAll(this, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}

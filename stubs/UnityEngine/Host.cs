@@ -249,16 +249,21 @@ namespace UnityEngine
 			return (t == null ? "" : t.Name + ".") + method;
 		}
 
-		internal static void SendToAll(GameObject go, string message, object value)
+		// Whether any script of the object took the message.
+		internal static bool SendToAll(GameObject go, string message, object value)
 		{
-			if (go == null || go.asset || !go.activeInHierarchy) return;
+			bool received = false;
+			if (go == null || go.asset || !go.activeInHierarchy) return received;
 			foreach (Component c in go.components.ToArray())
 			{
 				MonoBehaviour b = c as MonoBehaviour;
 				object[] args = null;
 				MethodInfo m = b == null ? null : Pick(b.GetType(), message, value, out args);
-				if (m != null) Call(b, m, args);
+				if (m == null) continue;
+				received = true;
+				Call(b, m, args);
 			}
+			return received;
 		}
 
 		internal static void Broadcast(MonoBehaviour[] all, Msg msg)
