@@ -694,6 +694,7 @@ public class ISARWidget {
 			widgetObject = Resources.Load ("SequenceWidget") as GameObject;
 			yield return widgetObject;
 
+			resourceURL = MyISARUnity.ResourceURLLocal ((string)widgetData ["md5"]);
 			string resourcePathS = MyISARUnity.ResourceNameInAssetBundleWithURL (resourceURL);
 			if (pageAssetBundle != null && pageAssetBundle.Contains (resourcePathS)) {
 				AssetBundleRequest asyncAssetRequest = pageAssetBundle.LoadAssetAsync (resourcePathS, typeof(Texture2D));

@@ -461,7 +461,7 @@ public abstract class ISARWidgetManager : MonoBehaviour {
 				if (widget.widgetType != Widget_Type.MODEL) {
 					widget.widgetObject.GetComponent<Renderer> ().enabled = false;
 				}
-				if ( widget.widgetType == Widget_Type.IMAGE || widget.widgetType == Widget_Type.REDPACKET 	|| widget.widgetType == Widget_Type.CUSTOM || widget.widgetType == Widget_Type.TEXTCONTROL || widget.widgetType == Widget_Type.CUSTOM_SHAPE || widget.widgetType == Widget_Type.MUSIC) {
+				if ( widget.widgetType == Widget_Type.IMAGE || widget.widgetType == Widget_Type.REDPACKET 	|| widget.widgetType == Widget_Type.CUSTOM || widget.widgetType == Widget_Type.TEXTCONTROL || widget.widgetType == Widget_Type.CUSTOM_SHAPE || widget.widgetType == Widget_Type.MUSIC || widget.widgetType == Widget_Type.SEQUENCE) {
 					if (widget.widgetTexture != null) {
 						widget.widgetObject.GetComponent<Renderer> ().material.mainTexture = widget.widgetTexture;
                         Color tempColor = Color.white;

@@ -95,12 +95,13 @@ public class MediaTests
 	}
 
 	[Fact]
-	public void GifWidgetPlaysOnItsTextureAndStopsWhenThePageGoes()
+	public void GifAndSequenceWidgetsShowTheirTexturesAndTheGifStopsWhenThePageGoes()
 	{
-		string output = PlayerRun.Run(Run(Folder("anim=GIF89a"), new[] { Themes.Page("p1", Themes.Widget("gif1", 2, "\"md5\":\"anim\"")),
+		string output = PlayerRun.Run(Run(Folder("anim=GIF89a", "seq1"), new[] { Themes.Page("p1", Themes.Widget("gif1", 2, "\"md5\":\"anim\""), Themes.Widget("seq1", 10, "\"md5\":\"seq1\"")),
 			Themes.Page("p2", Themes.Image("image2")) }, "scene", "ARTheme(Clone) PlayPage 2", "wait 2"));
 		Assert.Matches(@"^LoadGifDataWithPath\(file://.*/anim\) StartPlay\(\) GetExternalTexture\(\) StopPlay\(\)$", Calls(output, @"\w*Gif\w*|\w*Play|GetExternalTexture"));
 		Assert.Matches(@"      GifWidget\(Clone\) active .* tex=\(unnamed\) 2x2\n", output);
+		Assert.Matches(@"      SequenceWidget\(Clone\) active .*scale=\(-10\.0, 1\.0, -5\.0\).* tex=seq1 64x32\n", output);
 	}
 
 	[Fact]
