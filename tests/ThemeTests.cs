@@ -47,12 +47,21 @@ public class ThemeTests
 			string theme = Themes.Theme(Themes.Page("page1", Themes.Image("image1"), Themes.Image("image2", "late")));
 			string[] output = PlayerRun.Run(Themes.Lines(Themes.Lines(new[] { Servers(server) }, Themes.Load(theme)), "scene", "ARTheme(Clone) ReloadPageData", "wait 3"))
 				.Split("> ARTheme(Clone) ReloadPageData");
-			Assert.Contains("android: ISARLoadTimeOut(", output[0]);
+			Assert.Contains("android: ISARLoadTimeOut(0)", output[0]);
 			Assert.DoesNotContain("ISARThemeStatus(5)", output[0]);
 			Assert.Matches("LoadEffectProgress\\(Clone\\) active .*\n  Percent active .* text=\"5\\d%\"", output[0]);
 			Assert.Contains("ISARThemeStatus(5)", output[1]);
 			Assert.Equal(new[] { "/main/late", "/reserve/late", "/main/late" }, requests);
 		}
+	}
+
+	[Theory]
+	[InlineData("")]
+	[InlineData("ISARCamera SetResourcesServerURL a[&]b[&]http://127.0.0.1:1/[&]http://127.0.0.1:1/")]
+	public void AResourceMissingFromTheFoldersOrARefusedConnectionEndsInLoadTimeOutOne(string servers)
+	{
+		string output = PlayerRun.Run(Themes.Lines(servers, Themes.Load(Themes.Theme(Themes.Page("page1", Themes.Image("image1", "missing"))))));
+		Assert.Contains("android: ISARLoadTimeOut(1)", output);
 	}
 
 	[Fact]

@@ -60,9 +60,10 @@ public class WidgetTests
 		string theme = Themes.Theme(Themes.Page("page1", Themes.Image("link1", extra: "\"action\":{\"type\":1,\"url\":\"http://example.com\"}"),
 			Themes.Image("trigger1", extra: "\"action\":{\"type\":11,\"triggers\":[" + Anim("image2", 1, "0,0,0", "100,0,0") + "]}"),
 			Themes.Image("jump1", extra: "\"action\":{\"type\":15,\"page_index\":\"page2\"}"), Hidden("image2")), Themes.Page("page2", Themes.Image("image3")));
-		string output = PlayerRun.Run(Themes.Lines(Themes.Load(theme), "tap link1", "tap trigger1", "wait 1.5", "scene", "tap jump1", "wait 2"));
+		string output = PlayerRun.Run(Themes.Lines(Themes.Load(theme), "tap link1", "wait 0.1", "tap link1", "tap trigger1", "wait 1.5", "scene", "tap jump1", "wait 2"));
 		Assert.Contains("android: ISARTouchAction({\"type\":1,\"url\":\"http://example.com\"})", output);
 		Assert.Matches(@"    image2 active pos=\(31\.25, 0\.0, 0\.0\) .*\n      ImageWidget\(Clone\) active", output);
+		Assert.Contains("    link1 active pos=(0.0, 0.0, 0.0) scale=(1.0, 1.0, 1.0)", output);
 		Assert.Contains("> tap jump1\n> wait 2\nandroid: ISARThemeUpdatePageTo(1)", output);
 	}
 

@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine API (UnityEngine): WWW reading file:// and http(s):// URLs at once, not Unity's code.
+// Its error texts name the Java exceptions, as Unity's WWW does on Android.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -30,6 +31,14 @@ namespace UnityEngine
 							error = (int)r.StatusCode + " " + r.ReasonPhrase;
 					}
 				}
+				catch (HttpRequestException e) when (e.HttpRequestError == HttpRequestError.NameResolutionError)
+				{
+					error = "java.net.UnknownHostException: " + new Uri(url).Host;
+				}
+				catch (HttpRequestException e) when (e.HttpRequestError == HttpRequestError.ConnectionError)
+				{
+					error = "java.net.ConnectException: " + new Uri(url).Host;
+				}
 				catch (Exception)
 				{
 					error = "Cannot connect to destination host";
@@ -42,7 +51,7 @@ namespace UnityEngine
 			else if (File.Exists(path))
 				data = File.ReadAllBytes(path);
 			else
-				error = "Couldn't open file " + path;
+				error = "java.io.FileNotFoundException: " + path;
 		}
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }

@@ -102,6 +102,13 @@ public class iTween : MonoBehaviour
 	static void Launch(GameObject target, string method, Hashtable hash)
 	{
 		Hashtable a = new Hashtable(hash, StringComparer.OrdinalIgnoreCase);
+		// one running tween of a method per object: an identical one is not started, another one ends it
+		foreach (iTween running in target.GetComponents<iTween>())
+			if (running.isRunning && running.method == method) {
+				if (Same(running.args, a))
+					return;
+				running.Kill();
+			}
 		iTween t = target.AddComponent<iTween>();
 		t.method = method;
 		t.args = a;
@@ -124,6 +131,16 @@ public class iTween : MonoBehaviour
 		t.completeParams = a["oncompleteparams"];
 		tweens.RemoveAll(x => x == null);
 		tweens.Add(t);
+	}
+
+	static bool Same(Hashtable x, Hashtable y)
+	{
+		if (x.Count != y.Count)
+			return false;
+		foreach (DictionaryEntry e in x)
+			if (!y.ContainsKey(e.Key) || !Equals(e.Value, y[e.Key]))
+				return false;
+		return true;
 	}
 
 	static float Number(Hashtable a, string key, float fallback)
