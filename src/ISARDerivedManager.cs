@@ -12,6 +12,8 @@ public class ISARDerivedManager : ISARManager
 
     private GameObject mLoadingAnimationObject;
 
+    private Coroutine mLoadingAnimationShow;	// the loading effect waiting to show; a destroy before it shows cancels it
+
     private static ISARDerivedManager mISARManager = null;
 
     /// <summary>
@@ -202,7 +204,7 @@ public class ISARDerivedManager : ISARManager
     public override void LoadLoadingAnimationObject()
     {
         Debug.LogFormat("{0}  :LoadLoadingAnimationObject", name);
-        StartCoroutine(AsyncLoadAnimationObject());
+        mLoadingAnimationShow = StartCoroutine(AsyncLoadAnimationObject());
     }
 
     /// <summary>
@@ -213,6 +215,7 @@ public class ISARDerivedManager : ISARManager
     {
         ClearLastFunction_ClearEffect();
         yield return new WaitForSeconds(0.1f);
+        mLoadingAnimationShow = null;
         DestoryLoadingAnimationObject();
         // load loading from resource
         if (mLoadingAnimationObject == null)
@@ -234,6 +237,10 @@ public class ISARDerivedManager : ISARManager
     /// </summary>
     public override void DestoryLoadingAnimationObject()
     {
+        if (mLoadingAnimationShow != null)
+        {
+            StopCoroutine(mLoadingAnimationShow);
+        }
         if (mLoadingAnimationObject != null)
         {
             mLoadingAnimationObject.GetComponent<ISARLoadEffectShow>().clearEffect();

@@ -133,6 +133,7 @@ public abstract class ISARPageManager : MonoBehaviour {
 			if(pageDisappearAnimationComplatedHandle != null){
 				pageDisappearAnimationComplatedHandle(this);
 			}
+			iTween.Stop(gameObject);
 			transform.localPosition = Vector3.zero;
 			transform.localScale = Vector3.one;
 			transform.localRotation = Quaternion.Euler(Vector3.zero);
@@ -489,6 +490,7 @@ public abstract class ISARPageManager : MonoBehaviour {
 					pageDisappearAnimationComplatedHandle(this);
 				}
 				
+				iTween.Stop(gameObject);
 				transform.localPosition = Vector3.zero;
 				transform.localScale = Vector3.one;
 				transform.localRotation = Quaternion.Euler(Vector3.zero);

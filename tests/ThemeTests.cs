@@ -129,6 +129,28 @@ public class ThemeTests
 	}
 
 	[Fact]
+	public void APageWhoseExitAnimationHasSeveralTweensShowsAgainAfterTheLoopAndPagingGoesOn()
+	{
+		string exit = "\"disappears\":[{\"start_time\":0,\"duration\":0.5,\"an_types\":[{\"type\":1,\"start\":[0,0,0],\"end\":[0,0,50]}]},"
+			+ "{\"start_time\":0,\"duration\":1,\"an_types\":[{\"type\":3,\"start\":[0,0,0],\"end\":[0,90,0]}]}],";
+		string output = PlayerRun.Run(Themes.Lines(Themes.Lines(new[] { Paging }, Themes.Load(Pages(3, ",\"paging_loop\":1", exit))),
+			"ARTheme(Clone) JumpToPage {\"page_index\":\"p2\"}", "wait 2", "ARTheme(Clone) PlayPage 2", "wait 2", "ARTheme(Clone) PlayPage 2", "wait 2", "scene",
+			"ARTheme(Clone) PlayPage 2", "wait 2"));
+		Assert.Matches(@"UpdatePageTo\(0\)\n> scene\n(.*\n)*?  ARPage\(Clone\) active .*\n    w1 active ", output);
+		Assert.EndsWith("> ARTheme(Clone) PlayPage 2\n> wait 2\nandroid: ISARThemeUpdatePageTo(1)\n", output);
+	}
+
+	[Fact]
+	public void ThePageJumpedToShowsWithoutTheLoadingEffectWhenItLoadsWithinTheEffectsDelay()
+	{
+		string jump = Themes.Image("jump1", extra: "\"action\":{\"type\":15,\"page_index\":\"p3\"}");
+		string output = Run(Themes.Theme(Themes.Page("p1", jump), Themes.Page("p2", Themes.Image("w2")), Themes.Page("p3", Themes.Image("w3"))),
+			"tap jump1", "wait 2", "scene").Split("> tap jump1")[1];
+		Assert.Contains("android: ISARThemeUpdatePageTo(2)", output);
+		Assert.Matches(@"    w3 active (.*\n)*LoadEffect\(Clone\) inactive ", output);
+	}
+
+	[Fact]
 	public void AutoPagingWaitsThePageTimeFromTheLastTurnAndStopsAtTheLastPageWithoutLoop()
 	{
 		string output = PlayerRun.Run(Themes.Lines(Themes.Lines(new[] { Paging }, Themes.Load(Pages(3, "", "\"auto_paging\":1,\"paging_time\":3,"))),
