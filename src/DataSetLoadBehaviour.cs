@@ -65,9 +65,6 @@ public class DataSetLoadBehaviour : MonoBehaviour
 	public void DestroyAllDataSets(bool destroy)
 	{
 		mActiveDatasets.Clear();
-		if (destroy) {
-			mCachedDatasets.Clear();
-		}
 	}
 
 	public void ActiveCacheDatasets(bool active)

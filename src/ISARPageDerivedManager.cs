@@ -255,8 +255,13 @@ public class ISARPageDerivedManager : ISARPageManager
 	{
 		if ( dialogList.Count > 0 ) {
 			
+			foreach ( GameObject dialog in dialogList ) {
+				widgetsArray.Remove( dialog );
+				Destroy( dialog );
+			}
 			dialogList.Clear();
 			count = 0;
+			distance = 45;
 			posList.Clear();
 			
 			dialogTexture.Clear();

@@ -87,6 +87,7 @@ public class ISARTouchEvent : MonoBehaviour {
             if (Input.touchCount == 0)
             {
                 isStartTouch = false;
+                gap = 0;
             }
             return;
         }

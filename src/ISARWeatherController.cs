@@ -365,8 +365,12 @@ public class ISARWeatherController : MonoBehaviour {
             //不为0打开热雾
             //加上前面11个天气
             int realType = 11 + type;
-            if (hazeIndex < weatherNames.Length)
+            if (realType < weatherNames.Length)
             {
+                if (hazeEffect != null)
+                {
+                    Destroy(hazeEffect);
+                }
                 GameObject asn = getEffect(11 + type);
                 hazeEffect = (GameObject)Instantiate(asn);
                 hazeEffect.SetActive(true);

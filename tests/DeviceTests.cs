@@ -96,8 +96,9 @@ public class DeviceTests
 	{
 		string[] names = "abcdefghijk".Select(c => c + ".dat").ToArray();
 		string folder = Themes.Folder(names.Select(n => n + "=x").ToArray());
+		string[] loads = names.Select(n => "CameraBackground LoadTemplate " + n).ToArray();
 		string output = PlayerRun.Run(Themes.Lines("CameraBackground SetAddExternalSearchDir " + folder, "ISARCamera SetPlayMode 1",
-			names.Select(n => "CameraBackground LoadTemplate " + n).ToArray()));
+			loads.Take(5).ToArray(), "ISARCamera SetPlayMode 0", "ISARCamera SetPlayMode 1", loads.Skip(5).ToArray()));
 		Assert.Contains("android: loadARTemplate(" + folder + "/k.dat)", output);
 		Assert.Equal(names.Skip(1), File.ReadAllLines(Path.Combine(folder, "cachedDatasets.txt")));
 		Assert.False(File.Exists(Path.Combine(folder, "a.dat")));

@@ -136,18 +136,20 @@ public class MediaTests
 	{
 		string bundle = Path.Combine(Themes.Folder(), "weather.unity3d");
 		using (ZipArchive zip = ZipFile.Open(bundle, ZipArchiveMode.Create))
-			foreach (string name in new[] { "vfx_Sunny", "vfx_RainLight", "vfx_HazeLight" })
+			foreach (string name in new[] { "vfx_Sunny", "vfx_RainLight", "vfx_HazeLight", "vfx_HazeMedium" })
 				using (StreamWriter entry = new StreamWriter(zip.CreateEntry(name + ".json").Open()))
 					entry.Write("{\"name\":\"" + name + "\",\"audio\":\"" + name + "Sound\"}");
 		string output = PlayerRun.Run("ISARCamera InitWeather file://" + bundle + "*2", "wait 0.2", "scene", "ISARCamera SwitchWeather 3",
-			"ISARCamera ShowHazeEffect 1", "ISARCamera PlayWeatherSound true*false", "ISARCamera ShowOrHideWeather false", "scene",
-			"gyro 0.5 0.3 0 0.812", "ISARCamera DestroyWeather", "wait 0.1", "scene");
+			"ISARCamera ShowHazeEffect 1", "ISARCamera ShowHazeEffect 2", "ISARCamera PlayWeatherSound true*false", "ISARCamera ShowOrHideWeather false", "scene",
+			"gyro 0.5 0.3 0 0.812", "ISARCamera DestroyWeather", "wait 0.1", "scene", "ISARCamera InitWeather file://" + bundle + "*1*vfx_Sunny,vfx_RainLight",
+			"wait 0.2", "ISARCamera ShowHazeEffect 1");
 		Assert.Contains("android: ISARWeatherDataDownloadCompleted()", output);
 		Assert.Contains("vfx_Sunny(Clone) active pos=(0.0, 0.0, 0.0) scale=(1.0, 1.0, 1.0) rot=(0.0, 180.0, 0.0)", output);
 		Assert.Contains("audio: play vfx_RainLightSound", output);
-		Assert.Matches(@"vfx_RainLight\(Clone\) inactive .*\nvfx_HazeLight\(Clone\) inactive ", output);
+		Assert.Matches(@"vfx_RainLight\(Clone\) inactive .*\nvfx_HazeMedium\(Clone\) inactive ", output);
 		Assert.Contains("android: ISARWeatherDeviceStatusUpdate(true)", output);
 		Assert.Contains("android: ISARWeatherMoveUI(false)", output);
-		Assert.DoesNotMatch(@"> ISARCamera DestroyWeather\n(.*\n)*vfx_", output);
+		Assert.DoesNotMatch(@"> ISARCamera DestroyWeather\n(.*\n)*vfx_\w+\(Clone\)", output);
+		Assert.DoesNotContain("exception", output);
 	}
 }

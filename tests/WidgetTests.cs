@@ -131,9 +131,11 @@ public class WidgetTests
 		string[] gestures = Themes.Lines("touch began 320 569", "touch moved 360 600", "touch moved 420 700", "touch ended 420 700", Pinch, "wait 1", "scene");
 		string output = PlayerRun.Run(Themes.Lines(Tracked.Take(2).ToArray(), Themes.Load(Themes.Theme(Themes.Page("page1", Themes.Image("image1")))), gestures,
 			"ISARCamera ARThemeIsSupportMove true", "ISARCamera ARThemeIsSupportScale true", "ISARCamera ARThemeIsSupportRotate true", gestures,
+			"touch began 300 640 began 420 640", "touch moved 330 640 moved 450 640", "touch moved 360 640 moved 480 640", "touch ended 360 640 ended 480 640", "scene",
 			"ISARCamera ResetARThemePosition", "pose 0 0 600 0 0 0 1", "wait 2", "scene", "ISARCamera ResetARThemePosition", "wait 1", "scene"));
 		Assert.Contains("ARTheme(Clone) active pos=(0.0, 0.0, 0.0) scale=(1.0, 1.0, 1.0) rot=(0.0, 0.0, 0.0)", output);
 		Assert.Contains("ARTheme(Clone) active pos=(24.491, 0.0, 54.403) scale=(1.529, 1.529, 1.529) rot=(0.0, 340.0, 0.0)", output);
+		Assert.Contains("ARTheme(Clone) active pos=(24.491, 0.0, 54.403) scale=(1.529, 1.529, 1.529) rot=(0.0, 220.0, 0.0)", output);
 		Assert.Contains("ARTheme(Clone) active pos=(24.491, 0.0, 54.403) scale=(1.0, 1.0, 1.0) rot=(0.0, 0.0, 0.0)", output);
 		Assert.Contains("ARTheme(Clone) active pos=(0.0, 0.3, 0.0) scale=(1.0, 1.0, 1.0)", output);
 	}
@@ -154,8 +156,10 @@ public class WidgetTests
 	{
 		string image = "ARTheme(Clone) ShowWatchImage {\"width\":64,\"height\":32,\"icon\":\""
 			+ System.Convert.ToBase64String(File.ReadAllBytes(Path.Combine(PlayerRun.Example, "resources", Themes.ImageMd5))) + "\"}";
-		string theme = Themes.Theme(Themes.Page("page1", Themes.Image("watch1", extra: "\"action\":{\"type\":20}")));
-		string output = PlayerRun.Run(Themes.Lines(Themes.Load(theme), image, "wait 1", image, "wait 1", "scene", "tap watch1"));
+		string theme = Themes.Theme(Themes.Page("page1", Themes.Image("watch1", extra: "\"action\":{\"type\":20}")),
+			Themes.Page("page2", Themes.Image("watch2", extra: "\"action\":{\"type\":20}")));
+		string output = PlayerRun.Run(Themes.Lines(Themes.Load(theme), image, "wait 1", image, "wait 1", "ARTheme(Clone) PlayPage 2", "wait 2",
+			"ARTheme(Clone) PlayPage 1", "wait 2", image, "wait 1", image, "wait 1", "scene", "tap watch1"));
 		Assert.Contains("android: ISARGetWatchComponentData()", output);
 		Assert.Matches(@"     active pos=\(-5\.0, 1\.0, 74\.0\) .*\n.*\n        DialogPlane active .* scale=\(20\.0, 10\.0, 1\.0\) .* 64x32\n"
 			+ @"     active pos=\(-5\.0, 1\.0, 42\.0\) .*\n.*\n        DialogPlane active .* 64x32\n     inactive", output);
