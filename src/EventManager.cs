@@ -21,9 +21,9 @@ public class EventManager {
 	/// <param name="type">Type.</param>
 	/// <param name="eventHs">Event hs.</param>
 	public void addEvent(string type, EventHandler eventHs = null) {
-		// Only the first registration of a name is kept. Later calls with the same name are
+		// Only the first registration of a name with a handler is kept. Later calls with the same name are
 		// ignored until removeEvent drops it.
-		if (!dict.ContainsKey(type)) {
+		if (!dict.ContainsKey(type) && eventHs != null) {
             EventHandler curEvent = null;
             curEvent += eventHs;
 			dict[type] = curEvent;

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.UI;
 
 /// <summary>
@@ -50,7 +51,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
         string[] dArray = rotationString.Split(',');
         if (dArray != null && dArray.Length == 3)
         {
-            Vector3 rotate = new Vector3(float.Parse(dArray[0]), float.Parse(dArray[1]), float.Parse(dArray[2]));
+            Vector3 rotate = new Vector3(float.Parse(dArray[0], CultureInfo.InvariantCulture), float.Parse(dArray[1], CultureInfo.InvariantCulture), float.Parse(dArray[2], CultureInfo.InvariantCulture));
             MyISARUnity.themeRotate = rotate;
         }
     }

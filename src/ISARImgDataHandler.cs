@@ -166,7 +166,7 @@ public class ISARImgDataHandler {
         int end = data.IndexOf("*/");
         while(data.IndexOf("/*") >= 0 || data.IndexOf("*/") >= 0) {
             start = data.IndexOf("/*");
-            end = data.IndexOf("*/");
+            end = data.IndexOf("*/", start + 2);
             if(start < 0 || end < 0) {
                 break;
             }

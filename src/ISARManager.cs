@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine.UI;
 
@@ -190,8 +191,8 @@ public abstract class ISARManager : MonoBehaviour {
 		}
 
 		string[] themeDic = themeInfo.Split('&');
-		float sx = float.Parse(themeDic[0]);
-		float sy = float.Parse(themeDic[1]);
+		float sx = float.Parse(themeDic[0], CultureInfo.InvariantCulture);
+		float sy = float.Parse(themeDic[1], CultureInfo.InvariantCulture);
 		
 		string targetName = themeDic[2];
         if (MyISARUnity.arplayMode != ARPlayMode.MODE_DEPEND_ON)
@@ -233,8 +234,8 @@ public abstract class ISARManager : MonoBehaviour {
 		}
 		
 		string[] themeDic = themeInfo.Split('&');
-		float sx = float.Parse(themeDic[0]);
-		float sy = float.Parse(themeDic[1]);
+		float sx = float.Parse(themeDic[0], CultureInfo.InvariantCulture);
+		float sy = float.Parse(themeDic[1], CultureInfo.InvariantCulture);
 		
 		string themename = themeDic[2];
         if (MyISARUnity.arplayMode != ARPlayMode.MODE_DEPEND_ON)
@@ -281,8 +282,8 @@ public abstract class ISARManager : MonoBehaviour {
 		ISARDerivedBehaviour.Instance.EnableGYROInput (true);
 
 		string[] themeDic = themeInfo.Split('&');
-		float sx = float.Parse(themeDic[0]);
-		float sy = float.Parse(themeDic[1]);
+		float sx = float.Parse(themeDic[0], CultureInfo.InvariantCulture);
+		float sy = float.Parse(themeDic[1], CultureInfo.InvariantCulture);
 
 		string themename = themeDic[2];
 		MyISARUnity.SetTargetName(themename);
@@ -606,6 +607,7 @@ public abstract class ISARManager : MonoBehaviour {
 		newTex.ReadPixels(new Rect(0, 0, width /2, height /2), 0, 0);
 		newTex.Apply();
 		RenderTexture.active = null;
+		RenderTexture.ReleaseTemporary(rt);
 
 		//Apply the Pixels read to the texture
 		byte[] imageByte = newTex.EncodeToJPG ();
@@ -615,6 +617,7 @@ public abstract class ISARManager : MonoBehaviour {
 		imageByte = null;
 		Destroy (tex_tmp);
 		tex_tmp = null;
+		Destroy (newTex);
 	}
 
 	/*

@@ -201,7 +201,7 @@ public class ISARPageDerivedManager : ISARPageManager
 		ht.Add ("oncompletetarget", this.gameObject);
 		ht.Add ("name",obj.name );
 		
-		iTween.ScaleTo (obj, ht);
+		iTween.ScaleTo (obj, iTween.Hash ("scale", orignalScale, "time", 0.5f, "easetype", iTween.EaseType.easeInOutQuad, "name", obj.name));
 		iTween.MoveTo (obj, ht);
 		isEndBeginAni = true;
 	}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using LitJson;
 
 public abstract class ISARPageManager : MonoBehaviour {
@@ -77,11 +78,11 @@ public abstract class ISARPageManager : MonoBehaviour {
      */
 	public void PlayPage(){
 		
-		AppearPage();
 		MyISARUnity.globalTimeLine = 0f;
 		isPlaying = true;
 		
 		isAppearAnimationPlaying = true;
+		AppearPage();
 		
 		IDictionary pageDict = pageData.EnsureDictionary();
 		if(pageDict.Contains("fixed_buttons")){
@@ -170,7 +171,7 @@ public abstract class ISARPageManager : MonoBehaviour {
 				pagingTime = (int)pageData["paging_time"];
 			}else if(pageData["paging_time"].IsString){
 				string paging_time = (string)pageData["paging_time"];
-				pagingTime = float.Parse(paging_time);//转换为float,如果要求长度很高用decimal
+				pagingTime = float.Parse(paging_time, CultureInfo.InvariantCulture);//转换为float,如果要求长度很高用decimal
 			}
 		}
 		
@@ -250,20 +251,22 @@ public abstract class ISARPageManager : MonoBehaviour {
 			// 即便取消下载了，但是AssetBundle依然运行在后台
 			
 			pageAssetBundle = assetBundleRequest.assetBundle;
-			
-			// pageIndex = 0的时候,加载Theme的label
-			if(pageIndex == 0 && ISARThemeDerivedManager.Instance){
-				ISARThemeDerivedManager.Instance.LoadThemeImageWithAssetBundle(pageAssetBundle);
-			}
-			StartCoroutine(LoadPageWidgets());
 		}
+		
+		// pageIndex = 0的时候,加载Theme的label
+		if(pageIndex == 0 && ISARThemeDerivedManager.Instance){
+			ISARThemeDerivedManager.Instance.LoadThemeImageWithAssetBundle(pageAssetBundle);
+		}
+		StartCoroutine(LoadPageWidgets());
+		assetBundleRequest.Dispose();
+		assetBundleRequest = null;
 	}
 	
 	public IEnumerator LoadPageWidgets(){		
 		JsonData widgetsData = pageData["widgets"];		
 		
 		if(!widgetsData.IsArray){
-			yield return null;
+			yield break;
 		}
 
 		allWidgetLoaded = false;

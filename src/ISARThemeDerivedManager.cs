@@ -169,7 +169,7 @@ public class ISARThemeDerivedManager : ISARThemeManager
 		// 停止或者播放 3D对象的视频 和 音乐
 		for (int i = 0; i < pagesArray.Count; i ++ ){
 			
-			GameObject obj = currentPageGameObject;
+			GameObject obj = pagesArray[i];
 			
 			List<GameObject> widgets = obj.GetComponent< ISARPageManager >().widgetsArray;
 			

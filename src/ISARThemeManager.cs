@@ -357,8 +357,8 @@ public abstract class ISARThemeManager : MonoBehaviour
         yield return new WaitForEndOfFrame();
 
         JsonData themePictureData = themeData["topic_picture"];
-        double pictureWidth = (double)themePictureData["width"];
-        double pictureHeight = (double)themePictureData["height"];
+        double pictureWidth = themePictureData["width"].IsInt ? (int)themePictureData["width"] : (double)themePictureData["width"];
+        double pictureHeight = themePictureData["height"].IsInt ? (int)themePictureData["height"] : (double)themePictureData["height"];
         MyISARUnity.themeImageSize = new Vector2((float)pictureWidth, (float)pictureHeight);
 
         string resourceMD5 = (string)themePictureData["md5"];

@@ -83,7 +83,8 @@ public class DeviceTests
 	[Fact]
 	public void ThemeImageShowsWhileTheTargetIsLostAndHidesWhileItIsFound()
 	{
-		string theme = Themes.Theme().Replace("\"height\":480.0", "\"height\":480.0,\"no_animation\":0");
+		// The app may give the picture's size as whole numbers.
+		string theme = Themes.Theme().Replace("\"width\":640.0,\"height\":480.0", "\"width\":640,\"height\":480,\"no_animation\":0");
 		string output = PlayerRun.Run(Themes.Lines("ISARCamera SetPlayMode 1", "ISARCamera StartSearch", Themes.Load(theme),
 			"scene", "pose 0 0 1 0 0 0 1", "scene", "lost", "scene"));
 		Assert.Equal(new[] { "active", "inactive", "active" },

@@ -24,6 +24,15 @@ public class ThemeTests
 	}
 
 	[Fact]
+	public void WhenThePageBundleCannotBeHadItsWidgetsLoadFromTheFolder()
+	{
+		string page = Themes.Page("page1", Themes.Image("image1")).Replace("\"widgets\"", "\"unity3d_ios_url\":\"file:///missing.unity3d\",\"widgets\"");
+		string output = PlayerRun.Run(Themes.Lines("ISARCamera UseAssetBundle true", Themes.Load(Themes.Theme(page)), "scene"));
+		Assert.Contains("android: ISARThemeStatus(5)", output);
+		Assert.Matches(@"    image1 active .*\n      ImageWidget\(Clone\) active .* tex=" + Themes.ImageMd5 + " 64x32", output);
+	}
+
+	[Fact]
 	public void WithoutAFolderTheThemeDownloadsItsResourcesTriesTheReserveServerAndLoadsTheSavedCopiesNextTime()
 	{
 		var requests = new List<string>();

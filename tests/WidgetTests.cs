@@ -151,18 +151,28 @@ public class WidgetTests
 		Assert.Equal(1, Regex.Matches(output, "ISARThemeUpdatePageTo").Count);
 	}
 
+	static readonly string WatchImage = "ARTheme(Clone) ShowWatchImage {\"width\":64,\"height\":32,\"icon\":\""
+		+ System.Convert.ToBase64String(File.ReadAllBytes(Path.Combine(PlayerRun.Example, "resources", Themes.ImageMd5))) + "\"}";
+
 	[Fact]
 	public void WatchImagesAppearInDialogsThatMoveUp()
 	{
-		string image = "ARTheme(Clone) ShowWatchImage {\"width\":64,\"height\":32,\"icon\":\""
-			+ System.Convert.ToBase64String(File.ReadAllBytes(Path.Combine(PlayerRun.Example, "resources", Themes.ImageMd5))) + "\"}";
 		string theme = Themes.Theme(Themes.Page("page1", Themes.Image("watch1", extra: "\"action\":{\"type\":20}")),
 			Themes.Page("page2", Themes.Image("watch2", extra: "\"action\":{\"type\":20}")));
-		string output = PlayerRun.Run(Themes.Lines(Themes.Load(theme), image, "wait 1", image, "wait 1", "ARTheme(Clone) PlayPage 2", "wait 2",
-			"ARTheme(Clone) PlayPage 1", "wait 2", image, "wait 1", image, "wait 1", "scene", "tap watch1"));
+		string output = PlayerRun.Run(Themes.Lines(Themes.Load(theme), WatchImage, "wait 1", WatchImage, "wait 1", "ARTheme(Clone) PlayPage 2", "wait 2",
+			"ARTheme(Clone) PlayPage 1", "wait 2", WatchImage, "wait 1", WatchImage, "wait 1", "scene", "tap watch1"));
 		Assert.Contains("android: ISARGetWatchComponentData()", output);
 		Assert.Matches(@"     active pos=\(-5\.0, 1\.0, 74\.0\) .*\n.*\n        DialogPlane active .* scale=\(20\.0, 10\.0, 1\.0\) .* 64x32\n"
 			+ @"     active pos=\(-5\.0, 1\.0, 42\.0\) .*\n.*\n        DialogPlane active .* 64x32\n     inactive", output);
 		Assert.Contains("android: ISARClickWatchComponent()", output);
+	}
+
+	[Fact]
+	public void WatchImagesSentTogetherShowOneAfterAnotherAndEachDialogMovesUpOnlyOnceItIsIn()
+	{
+		string theme = Themes.Theme(Themes.Page("page1", Themes.Image("watch1", extra: "\"action\":{\"type\":20}")));
+		string output = PlayerRun.Run(Themes.Lines(Themes.Load(theme), WatchImage, WatchImage, WatchImage, "wait 3", "scene"));
+		Assert.Matches(@"     inactive pos=\(-5\.0, 1\.0, 106\.0\) .*\n.*\n.*\n     active pos=\(-5\.0, 1\.0, 74\.0\) .*\n.*\n.* 64x32\n"
+			+ @"     active pos=\(-5\.0, 1\.0, 42\.0\) .*\n.*\n.* 64x32\n", output);
 	}
 }
