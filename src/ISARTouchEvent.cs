@@ -286,8 +286,13 @@ public class ISARTouchEvent : MonoBehaviour {
     {
         Ray ray = Camera.main.ScreenPointToRay(screenPos);
         // Solves origin.y + t·direction.y = 0 for the ground plane; for example, a camera at y = 2
-        // with direction.y = -0.5 gives t = 4.
+        // with direction.y = -0.5 gives t = 4. A ray level with the plane or turned away from it
+        // meets it nowhere ahead, so the point that leaves the object where it is comes back.
         float depth = -ray.origin.y / ray.direction.y;
+        if (!(depth > 0) || float.IsInfinity(depth))
+        {
+            return this.transform.position + this.tempWorldPos;
+        }
         return ray.GetPoint(depth);
     }
 

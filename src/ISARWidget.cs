@@ -708,9 +708,9 @@ public class ISARWidget {
 					widgetTexture = imageRequest.texture;
 					if (!resourcePathS.Contains ("file://")) {
 						resourcePathS = MyISARUnity.ResourceLocalPathWithURL (resourceURL, "png");
-						imageRequest.Dispose ();
 					}
 				}
+				imageRequest.Dispose ();
 			}
 
 			break;
@@ -720,7 +720,7 @@ public class ISARWidget {
 			widgetObject = new GameObject ();
 			lightType = (int)widgetData ["light_type"];
 			{
-				double intensity = (double)widgetData ["intensity"];
+				double intensity = widgetData ["intensity"].IsInt ? (int)widgetData ["intensity"] : (double)widgetData ["intensity"];
 				lightIntensity = (float)intensity;
 			}
 			Texture2D lightCookieTexture = null;

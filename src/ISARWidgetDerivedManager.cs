@@ -105,7 +105,7 @@ public class ISARWidgetDerivedManager : ISARWidgetManager{
 				{
 					Material material = _materials[j];
 					
-					if (material.shader.name == "Standard"){
+					if (material != null && material.shader.name == "Standard"){
 						material.shader = Shader.Find("Diffuse");
 					}
 				}

@@ -91,6 +91,7 @@ public abstract class ISARWidgetManager : MonoBehaviour {
                     WidgetGroupAnimation oneAnimation = widget.widgetDisappearAniamtions[i];
                     oneAnimation.delayTime = oneAnimation.startTime;
                     this.makeAnimation(oneAnimation);
+                    StartCoroutine(DisappearAnimationOnComplete(oneAnimation));
                 }
             }
             else {
@@ -343,10 +344,13 @@ public abstract class ISARWidgetManager : MonoBehaviour {
     public IEnumerator ProcessWidgetAnimation(List<WidgetGroupAnimation>  widgetGroupAnimation) {
         yield return null;
 
+        // Each group starts at its own start time, counted from the trigger, not from the group before it.
+        float waitedTime = 0;
         for (int i = 0 ; i < widgetGroupAnimation.Count; i++)
         {
             WidgetGroupAnimation oneGroupAnimation = widgetGroupAnimation[i];
-            yield return new WaitForSeconds(oneGroupAnimation.startTime);
+            yield return new WaitForSeconds(oneGroupAnimation.startTime - waitedTime);
+            waitedTime = Mathf.Max(waitedTime, oneGroupAnimation.startTime);
             oneGroupAnimation.delayTime = 0;
             //make animation
             this.makeAnimation(oneGroupAnimation);
@@ -458,7 +462,7 @@ public abstract class ISARWidgetManager : MonoBehaviour {
 				}
                 widget.widgetObject.SetActive (true);
                 yield return widget.widgetObject.transform.parent;
-				if (widget.widgetType != Widget_Type.MODEL) {
+				if (widget.widgetType != Widget_Type.MODEL && widget.widgetType != Widget_Type.LIGHT) {
 					widget.widgetObject.GetComponent<Renderer> ().enabled = false;
 				}
 				if ( widget.widgetType == Widget_Type.IMAGE || widget.widgetType == Widget_Type.REDPACKET 	|| widget.widgetType == Widget_Type.CUSTOM || widget.widgetType == Widget_Type.TEXTCONTROL || widget.widgetType == Widget_Type.CUSTOM_SHAPE || widget.widgetType == Widget_Type.MUSIC || widget.widgetType == Widget_Type.SEQUENCE) {
@@ -764,7 +768,7 @@ public abstract class ISARWidgetManager : MonoBehaviour {
     /// <param name="baseAnimation">Base animation.</param>
     private void ColorTo(WidgetGroupAnimation groupAnimation, WidgetBaseAnimation baseAnimation)
     {
-        if (widget.widgetType != Widget_Type.MODEL)
+        if (widget.widgetType != Widget_Type.MODEL && widget.widgetType != Widget_Type.LIGHT)
         {
             //2015_0630专门处理非归位animation
             if (!isDisappearAnimationsPlaying) {
@@ -857,7 +861,7 @@ public abstract class ISARWidgetManager : MonoBehaviour {
         animationParams.Add("easetype", baseAnimation.easeType);
         animationParams.Add("looptype", baseAnimation.loopType);
         animationParams.Add("repeatcount", baseAnimation.repeatCount);
-        StartCoroutine(AnimationScaleOnComplete(groupAnimation.duration));
+        StartCoroutine(AnimationScaleOnComplete(groupAnimation.delayTime + groupAnimation.duration));
 
 
         if (widget.widgetType == Widget_Type.MODEL)
@@ -886,6 +890,18 @@ public abstract class ISARWidgetManager : MonoBehaviour {
     {
         yield return new WaitForSeconds(duration);
 
+        AnimationOnComplete();
+    }
+
+    /// <summary>
+    /// makeAnimation marks a group made as it starts; a disappear group counts as made only once its delay
+    /// and duration are over, so the first group to end does not destroy the widget while others still run.
+    /// </summary>
+    private IEnumerator DisappearAnimationOnComplete(WidgetGroupAnimation groupAnimation)
+    {
+        groupAnimation.isMadeAnimation = false;
+        yield return new WaitForSeconds(groupAnimation.delayTime + groupAnimation.duration);
+        groupAnimation.isMadeAnimation = true;
         AnimationOnComplete();
     }
 
@@ -1076,7 +1092,7 @@ public abstract class ISARWidgetManager : MonoBehaviour {
         if (tempVectorArray != null) {
 			AppareWidget ();
 
-			this.gameObject.transform.position = tempVectorArray [0];
+			this.gameObject.transform.localPosition = tempVectorArray [0];
 
 			Hashtable animationParams = new Hashtable ();
 
@@ -1165,7 +1181,7 @@ public abstract class ISARWidgetManager : MonoBehaviour {
     /// show wiget
     /// </summary>
     private void AppareWidget() {
-        if (widget.widgetType == Widget_Type.MODEL)
+        if (widget.widgetType == Widget_Type.MODEL || widget.widgetType == Widget_Type.LIGHT)
         {
             return;
         }

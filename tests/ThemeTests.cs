@@ -85,6 +85,14 @@ public class ThemeTests
 	}
 
 	[Fact]
+	public void ALightWidgetWithAWholeNumberIntensityLoadsAndAppears()
+	{
+		string output = Run(Themes.Theme(Themes.Page("page1", Themes.Widget("light1", 11, "\"light_type\":1,\"intensity\":1").Replace(Fade, Fade + ",{\"type\":1,\"start\":[0,0,0],\"end\":[64,0,0]}"))), "scene");
+		Assert.Matches(@"    light1 active pos=\(20\.0, 0\.0, 0\.0\) .*\n      New Game Object\(Clone\) active ", output);
+		Assert.DoesNotContain("exception", output);
+	}
+
+	[Fact]
 	public void AppearAnimationsMoveTurnAndScaleTheWidget()
 	{
 		string widget = Themes.Image("image1").Replace(Fade, "{\"type\":1,\"start\":[0,0,0],\"end\":[64,0,48]},"
@@ -109,6 +117,26 @@ public class ThemeTests
 		string output = Run(Themes.Theme(Themes.Page("p1", leaving), Themes.Page("p2", Themes.Image("w2"))), "ARTheme(Clone) PlayPage 2", "wait 0.5", "scene", "wait 1", "scene");
 		Assert.Matches(@"w1 active pos=\([1-9]\d?\.\d+, 0\.0, 0\.0\)[^>]*> wait 1\nandroid: ISARThemeUpdatePageTo\(1\)", output);
 		Assert.Contains("w1 inactive pos=(20.0, 0.0, 0.0)", output);
+	}
+
+	[Fact]
+	public void AWidgetLeavesOnlyWhenItsLongestDisappearGroupIsOver()
+	{
+		string leaving = Themes.Image("w1", extra: "\"disappears\":[{\"start_time\":0,\"duration\":0.5,\"an_types\":[" + Fade + "]},"
+			+ "{\"start_time\":0,\"duration\":2,\"an_types\":[{\"type\":1,\"start\":[0,0,0],\"end\":[64,0,0]}]}]");
+		string output = Run(Themes.Theme(Themes.Page("p1", leaving), Themes.Page("p2", Themes.Image("w2"))), "ARTheme(Clone) PlayPage 2", "wait 1", "scene", "wait 1.5", "scene");
+		Assert.Matches(@"w1 active pos=\([1-9]\d?\.\d+, 0\.0, 0\.0\)[^>]*> wait 1\.5\nandroid: ISARThemeUpdatePageTo\(1\)", output);
+		Assert.Contains("w1 inactive pos=(20.0, 0.0, 0.0)", output);
+	}
+
+	[Fact]
+	public void APathDisappearOnAMovedThemeWaitsAtItsFirstPointInThePage()
+	{
+		string leaving = Themes.Image("w1", extra: "\"disappears\":[{\"start_time\":1,\"duration\":1,\"an_types\":[{\"type\":9,\"points\":[[0,0,0],[64,0,0]]}]}]");
+		string output = Run(Themes.Theme(Themes.Page("p1", leaving), Themes.Page("p2", Themes.Image("w2"))), "ISARCamera ARThemeIsSupportMove true",
+			"touch began 320 569", "touch moved 360 600", "touch moved 420 700", "touch ended 420 700", "ARTheme(Clone) PlayPage 2", "wait 0.5", "scene");
+		Assert.Contains("ARTheme(Clone) active pos=(24.491, 0.0, 54.403)", output);
+		Assert.Contains("    w1 active pos=(0.0, 0.0, 0.0)", output);
 	}
 
 	[Fact]

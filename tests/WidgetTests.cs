@@ -141,6 +141,16 @@ public class WidgetTests
 	}
 
 	[Fact]
+	public void ThemeDraggedPastTheHorizonStaysWhereTheGroundLastMetTheFinger()
+	{
+		// the last pose tilts the camera so that the top of the screen looks past the horizon
+		string output = PlayerRun.Run(Themes.Lines(Tracked, Themes.Load(Themes.Theme(Themes.Page("page1", Themes.Image("image1")))), "pose 0 0 600 0.5736 0 0 0.8192",
+			"wait 0.2", "lost", "wait 1", "ISARCamera ARThemeIsSupportMove true", "touch began 320 569", "touch moved 320 600", "touch moved 320 700",
+			"touch moved 320 1100", "touch ended 320 1100", "scene"));
+		Assert.Contains("ARTheme(Clone) active pos=(0.0, 0.0, -307.036)", output);
+	}
+
+	[Fact]
 	public void LongPressOnTheThemeOrSetMovePageStateLocksPaging()
 	{
 		string output = PlayerRun.Run(Themes.Lines(Themes.Load(Themes.Theme(Themes.Page("page1", Themes.Image("image1")), Themes.Page("page2", Themes.Image("image2")))),
