@@ -115,8 +115,8 @@ public class ISARDerivedManager : ISARManager
             }
             else if (weatherAndSound.Length == 1)
             {
-                int normalWeatherIndex = int.Parse(parameters);
-                tWeatherController.InitAllWeatherName(null, normalWeatherIndex, null);
+                string weatherName = weatherAndSound[0];
+                tWeatherController.InitAllWeatherName(weatherName, -1, null);
             }
 
         }

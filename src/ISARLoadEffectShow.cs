@@ -264,7 +264,8 @@ public class ISARLoadEffectShow : MonoBehaviour {
             isRun = false;
             StopCoroutine(runPercent());
             CancelInvoke("middleEffect");
-            CancelInvoke("OnDestroy");
+            CancelInvoke("endEffect");
+            CancelInvoke("clearEffect");
             isState = false;
             gameObject.SetActive(false);
             isGetData = false;

@@ -27,7 +27,7 @@ public class ISARShaderChange : MonoBehaviour {
         v = 1;
         material.SetFloat("_Hue", h);
         material.SetFloat("_Saturation", s);
-        material.SetFloat("Value", v);
+        material.SetFloat("_Value", v);
         material.SetFloat("_IsRgb", 1);
         colorCoroutine = StartCoroutine(changeColor());
     }
@@ -42,7 +42,7 @@ public class ISARShaderChange : MonoBehaviour {
         }
         material.SetFloat("_Hue", h);
         material.SetFloat("_Saturation", s);
-        material.SetFloat("Value", v);
+        material.SetFloat("_Value", v);
         material.SetFloat("_Hue", h);
         material.SetFloat("_IsRgb", 1);
         colorCoroutine = StartCoroutine(changeColor());
@@ -60,7 +60,7 @@ public class ISARShaderChange : MonoBehaviour {
         }
         material.SetFloat("_Hue", 0);
         material.SetFloat("_Saturation", 1);
-        material.SetFloat("Value", 1);
+        material.SetFloat("_Value", 1);
         material.SetFloat("_IsRgb", 0);
     }
 
@@ -84,7 +84,7 @@ public class ISARShaderChange : MonoBehaviour {
                 v = 1;
                 material.SetFloat("_Hue", h);
                 material.SetFloat("_Saturation", s);
-                material.SetFloat("Value", v);
+                material.SetFloat("_Value", v);
                 time = 0;
             }
             if (time <= 50) {
@@ -108,7 +108,7 @@ public class ISARShaderChange : MonoBehaviour {
             if (isBreakChange) {
                 material.SetFloat("_Hue", 0);
                 material.SetFloat("_Saturation", 1);
-                material.SetFloat("Value", 1);
+                material.SetFloat("_Value", 1);
                 break;
             }
         }

@@ -210,7 +210,7 @@ public class ISARVideoPlayer : MonoBehaviour {
 
 		if (!mIsInited) return;
 		if(pause) {
-			if(mOldState != MoviePlayHelper.MediaPlayState.PLAYING)
+			if(mOldState != MoviePlayHelper.MediaPlayState.PLAYING || !AudioListener.pause)
 				mOldState = mCurrentState;
 			if(mCurrentState == MoviePlayHelper.MediaPlayState.PLAYING)
 			{

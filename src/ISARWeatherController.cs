@@ -93,7 +93,7 @@ public class ISARWeatherController : MonoBehaviour {
         {
             if (!isLoadOk)
             {
-                StopCoroutine(loadWeatherHandler());
+                StopAllCoroutines();
                 if (loadW != null)
                 {
                     loadW.Dispose();
@@ -230,6 +230,10 @@ public class ISARWeatherController : MonoBehaviour {
         {
             GameObject eff = request.asset as GameObject;
             isLoadCurrentEffect = false;
+            if (eff == null)
+            {
+                return null;
+            }
             AudioSource ass = eff.GetComponent<AudioSource>();
             if (ass != null)
             {
@@ -372,6 +376,10 @@ public class ISARWeatherController : MonoBehaviour {
                     Destroy(hazeEffect);
                 }
                 GameObject asn = getEffect(11 + type);
+                if (asn == null)
+                {
+                    return;
+                }
                 hazeEffect = (GameObject)Instantiate(asn);
                 hazeEffect.SetActive(true);
             }
@@ -399,6 +407,11 @@ public class ISARWeatherController : MonoBehaviour {
     {
         //每一次更新重置加载状态
         isLoadOk = false;
+        if (bundle != null)
+        {
+            bundle.Unload(false);
+            bundle = null;
+        }
         if (names != null)
         {
             weatherNames = names;

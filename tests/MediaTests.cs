@@ -67,6 +67,14 @@ public class MediaTests
 	}
 
 	[Fact]
+	public void AVideoTheUserPausedStaysPausedWhenTheAppComesBack()
+	{
+		string output = PlayerRun.Run(Run(Folder("video0001=video"), new[] { Themes.Page("p1", Video("video0001")) },
+			"tap video1", "wait 0.6", "pause", "resume", "wait 0.6", "tap video1", "wait 0.6", "pause", "resume", "wait 0.1"));
+		Assert.Matches(@"> resume\n(.*\n)*android: PlayVideo\(false, [\d.]+\)\n(.*\n)*android: PauseVideo\(\)\n(?![\s\S]*PlayVideo)", output);
+	}
+
+	[Fact]
 	public void MissingVideoFileShowsTheErrorIcon()
 	{
 		string output = PlayerRun.Run(Run(null, new[] { Themes.Page("p1", Video("video0001")) }, "scene"));
@@ -141,9 +149,9 @@ public class MediaTests
 					entry.Write("{\"name\":\"" + name + "\",\"audio\":\"" + name + "Sound\"}");
 		string output = PlayerRun.Run("ISARCamera InitWeather file://" + bundle + "*2", "wait 0.2", "scene", "ISARCamera SwitchWeather 3",
 			"ISARCamera ShowHazeEffect 1", "ISARCamera ShowHazeEffect 2", "ISARCamera PlayWeatherSound true*false", "ISARCamera ShowOrHideWeather false", "scene",
-			"gyro 0.5 0.3 0 0.812", "ISARCamera DestroyWeather", "wait 0.1", "scene", "ISARCamera InitWeather file://" + bundle + "*1*vfx_Sunny,vfx_RainLight",
-			"wait 0.2", "ISARCamera ShowHazeEffect 1");
-		Assert.Contains("android: ISARWeatherDataDownloadCompleted()", output);
+			"ISARCamera ShowHazeEffect 3", "gyro 0.5 0.3 0 0.812", "ISARCamera DestroyWeather", "wait 0.1", "scene",
+			"ISARCamera InitWeather file://" + bundle + "*1*vfx_Sunny,vfx_RainLight", "wait 0.2", "ISARCamera ShowHazeEffect 1", "ISARCamera InitWeather file://" + bundle, "wait 0.2");
+		Assert.Equal(3, Regex.Matches(output, @"android: ISARWeatherDataDownloadCompleted\(\)").Count);
 		Assert.Contains("vfx_Sunny(Clone) active pos=(0.0, 0.0, 0.0) scale=(1.0, 1.0, 1.0) rot=(0.0, 180.0, 0.0)", output);
 		Assert.Contains("audio: play vfx_RainLightSound", output);
 		Assert.Matches(@"vfx_RainLight\(Clone\) inactive .*\nvfx_HazeMedium\(Clone\) inactive ", output);
