@@ -30,6 +30,8 @@ public class GIFPlayBehaviour : MonoBehaviour {
 			InitGifTexture();
 			if (!mGifPlayer.LoadGif())
 			{
+				mGifPlayer.DeinitPlayer ();
+				Destroy (mGifTexture);
 				enabled = false;
 				return;
 			}
@@ -114,6 +116,7 @@ public class GIFPlayBehaviour : MonoBehaviour {
 	public void DeinitGifPlayer(){
 		if (mIsInited) {
 			mIsInited = false;
+			mIsReady = false;
 			mGifPlayer.DeinitPlayer ();
 			Destroy (mGifTexture);
 			mGifTexture = null;

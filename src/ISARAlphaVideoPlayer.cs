@@ -61,6 +61,7 @@ public class ISARAlphaVideoPlayer : MonoBehaviour {
                 }
                 else{
                     if(!mVideoPlayer.LoadVideo(mVideoLoopType)){
+                        mVideoPlayer.DeinitPlayer();
                         mCurrentState = AlphaVideoPlayHelper.MediaPlayState.ERROR;
                         this.enabled = false;
                         return;
@@ -148,6 +149,12 @@ public class ISARAlphaVideoPlayer : MonoBehaviour {
         if (mIsInited) {
             mIsInited = false;
             mVideoPlayer.DeinitPlayer();
+        }
+        if (mIsPrepared) {
+            Destroy(mVideoTexture_RGB_y);
+            Destroy(mVideoTexture_RGB_uv);
+            Destroy(mVideoTexture_Alpha_y);
+            Destroy(mVideoTexture_Alpha_uv);
         }
         isStart = false;
     }

@@ -59,6 +59,10 @@ public class ISARGifPlayer
     public bool DeinitPlayer()
     {
         StopImpl();
+        if (Instances.ContainsKey(uuid) && Instances[uuid] == this)
+        {
+            Instances.Remove(uuid);
+        }
         return DeinitPlayerImpl();
     }
 
@@ -194,6 +198,7 @@ public class ISARGifPlayer
 
     private bool DeinitPlayerImpl()
     {
+        javaObj.Dispose();
         javaObj = null;
         return true;
     }

@@ -289,6 +289,11 @@ public class ISARLoadEffectShow : MonoBehaviour {
             GameObject.Destroy(Effect);
             Effect = null;
         }
+        foreach (GameObject tempEffect in tempEffectList) {
+            if (tempEffect != null) {
+                GameObject.Destroy(tempEffect);
+            }
+        }
         _single = null;
         GameObject.Destroy(this);
         GameObject.Destroy(this.gameObject);

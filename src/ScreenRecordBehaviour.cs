@@ -44,7 +44,7 @@ public class ScreenRecordBehaviour : MonoBehaviour {
 		}
 	}
 
-	void Destroy()
+	void OnDestroy()
 	{
 		if (capture != null)
 		{
