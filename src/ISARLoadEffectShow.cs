@@ -264,7 +264,8 @@ public class ISARLoadEffectShow : MonoBehaviour {
             isRun = false;
             StopCoroutine(runPercent());
             CancelInvoke("middleEffect");
-            CancelInvoke("OnDestroy");
+            CancelInvoke("endEffect");
+            CancelInvoke("clearEffect");
             isState = false;
             gameObject.SetActive(false);
             isGetData = false;
@@ -287,6 +288,11 @@ public class ISARLoadEffectShow : MonoBehaviour {
         if (Effect != null) {
             GameObject.Destroy(Effect);
             Effect = null;
+        }
+        foreach (GameObject tempEffect in tempEffectList) {
+            if (tempEffect != null) {
+                GameObject.Destroy(tempEffect);
+            }
         }
         _single = null;
         GameObject.Destroy(this);
