@@ -26,10 +26,9 @@ public class ThemeTests
 	[Fact]
 	public void WhenThePageBundleCannotBeHadItsWidgetsLoadFromTheFolder()
 	{
-		string page = Themes.Page("page1", Themes.Image("image1")).Replace("\"widgets\"", "\"unity3d_ios_url\":\"file:///missing.unity3d\",\"widgets\"");
-		string output = PlayerRun.Run(Themes.Lines("ISARCamera UseAssetBundle true", Themes.Load(Themes.Theme(page)), "scene"));
+		string output = PlayerRun.Run(Themes.Lines("ISARCamera UseAssetBundle true", Themes.Load(Pages(1, "", "\"unity3d_ios_url\":\"file:///missing.unity3d\",")), "scene"));
 		Assert.Contains("android: ISARThemeStatus(5)", output);
-		Assert.Matches(@"    image1 active .*\n      ImageWidget\(Clone\) active .* tex=" + Themes.ImageMd5 + " 64x32", output);
+		Assert.Matches(@"    w1 active .*\n      ImageWidget\(Clone\) active .* tex=" + Themes.ImageMd5 + " 64x32", output);
 	}
 
 	[Fact]
