@@ -126,7 +126,7 @@ public class ISARWidgetDerivedManager : ISARWidgetManager{
 		if (widget.widgetType == Widget_Type.VIDEO) {
 
 			ISARVideoPlayer arVideo = widget.widgetObject.GetComponent<ISARVideoPlayer>();
-			if(arVideo){
+			if(arVideo && arVideo.MyVideoPlayer != null){
 
 				MoviePlayHelper.MediaPlayState _state = arVideo.CurrentState;
 			

@@ -67,6 +67,17 @@ public class MediaTests
 	}
 
 	[Fact]
+	public void WithVideosOnTwoPagesTheAppsAudioCallsPauseAndPlayTheShownOne()
+	{
+		string playing = "\"auto_play\":1,\"repeat\":1";
+		string output = PlayerRun.Run(Run(Folder("clip1=video", "clip2=video"), new[] {
+			Themes.Page("p1", Themes.Widget("video1", 3, "\"url\":\"clip1\"," + playing)), Themes.Page("p2", Themes.Widget("video2", 3, "\"url\":\"clip2\"," + playing)) },
+			"ISARCamera PauseAllAudio", "ISARCamera PlayAllAudio", "ARTheme(Clone) PlayPage 2", "wait 2", "ISARCamera PauseAllAudio", "ISARCamera PlayAllAudio"));
+		Assert.DoesNotContain("exception:", output);
+		Assert.Matches(@"^PauseVideo\(\) PlayVideo\(false, [\d.]+\) PauseVideo\(\) PlayVideo\(false, [\d.]+\)$", Calls(output, "PlayVideo|PauseVideo"));
+	}
+
+	[Fact]
 	public void AVideoTheUserPausedStaysPausedWhenTheAppComesBack()
 	{
 		string output = PlayerRun.Run(Run(Folder("video0001=video"), new[] { Themes.Page("p1", Video("video0001")) },
