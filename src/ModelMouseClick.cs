@@ -54,7 +54,7 @@ public class ModelMouseClick : MouseClick
             isModel = value;
             if (value)
             {
-                var componentsInChildren = this.gameObject.GetComponentsInChildren<Renderer>();
+                var renderers = this.gameObject.GetComponentsInChildren<Renderer>();
                 // Components are added only once, because touchEvent stays set afterwards, and
                 // only when the hierarchy has at least one renderer; any existing collider is
                 // replaced by a BoxCollider.
@@ -63,7 +63,7 @@ public class ModelMouseClick : MouseClick
                 {
                     this.touchEvent = this.gameObject.GetComponent<ISARTouchEvent>();
                 }
-                if (this.touchEvent == null && componentsInChildren.Length >= 1)
+                if (this.touchEvent == null && renderers.Length >= 1)
                 {
                     this.touchEvent = this.gameObject.AddComponent<ISARTouchEvent>();
                     this.touchScaleMode = this.gameObject.AddComponent<ISARTouchScaleModel>();
@@ -98,12 +98,12 @@ public class ModelMouseClick : MouseClick
     /// </summary>
     protected virtual void Start()
     {
-        var componentsInChildren = base.gameObject.GetComponentsInChildren<MeshRenderer>();
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        var meshRenderers = base.gameObject.GetComponentsInChildren<MeshRenderer>();
+        for (int i = 0; i < meshRenderers.Length; i++)
         {
-            componentsInChildren[i].useLightProbes = false;
-            componentsInChildren[i].receiveShadows = false;
-            componentsInChildren[i].shadowCastingMode = ShadowCastingMode.On;
+            meshRenderers[i].useLightProbes = false;
+            meshRenderers[i].receiveShadows = false;
+            meshRenderers[i].shadowCastingMode = ShadowCastingMode.On;
         }
     }
 

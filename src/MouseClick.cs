@@ -25,12 +25,12 @@ public class MouseClick : MonoBehaviour
     /// </summary>
     protected virtual void Start()
     {
-        var componentsInChildren = base.gameObject.GetComponentsInChildren<MeshRenderer>();
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        var meshRenderers = base.gameObject.GetComponentsInChildren<MeshRenderer>();
+        for (int i = 0; i < meshRenderers.Length; i++)
         {
-            componentsInChildren[i].useLightProbes = false;
-            componentsInChildren[i].receiveShadows = false;
-            componentsInChildren[i].shadowCastingMode = ShadowCastingMode.Off;
+            meshRenderers[i].useLightProbes = false;
+            meshRenderers[i].receiveShadows = false;
+            meshRenderers[i].shadowCastingMode = ShadowCastingMode.Off;
         }
     }
 
@@ -62,14 +62,14 @@ public class MouseClick : MonoBehaviour
             mouseDownPos = Vector3.zero;
             return;
         }
-        ISARWidgetManager component = base.transform.parent.gameObject.GetComponent<ISARWidgetManager>();
-        if ((bool)component)
+        ISARWidgetManager widgetManager = base.transform.parent.gameObject.GetComponent<ISARWidgetManager>();
+        if (widgetManager)
         {
             // Non-video widgets get a single tap at once. Video widgets start the wait on the
             // first tap and report a double tap on the second.
-            if (component.widget.widgetType != Widget_Type.VIDEO)
+            if (widgetManager.widget.widgetType != Widget_Type.VIDEO)
             {
-                component.WidgetIsBeTouch(false);
+                widgetManager.WidgetIsBeTouch(false);
             }
             else if (!this.touchAgain)
             {
@@ -102,20 +102,20 @@ public class MouseClick : MonoBehaviour
     {
         // Falls back to the manager two levels up when the parent is a video player rather than a
         // widget.
-        ISARWidgetManager component = base.transform.parent.gameObject.GetComponent<ISARWidgetManager>();
-        if ((bool)component)
+        ISARWidgetManager widgetManager = base.transform.parent.gameObject.GetComponent<ISARWidgetManager>();
+        if (widgetManager)
         {
-            component.WidgetIsBeTouch(doubleTouch);
+            widgetManager.WidgetIsBeTouch(doubleTouch);
         }
         else
         {
-            ISARVideoPlayer component2 = base.transform.parent.GetComponent<ISARVideoPlayer>();
-            if ((bool)component2)
+            ISARVideoPlayer videoPlayer = base.transform.parent.GetComponent<ISARVideoPlayer>();
+            if (videoPlayer)
             {
-                ISARWidgetManager component3 = component2.transform.parent.gameObject.GetComponent<ISARWidgetManager>();
-                if ((bool)component3)
+                ISARWidgetManager videoWidgetManager = videoPlayer.transform.parent.gameObject.GetComponent<ISARWidgetManager>();
+                if (videoWidgetManager)
                 {
-                    component3.WidgetIsBeTouch(doubleTouch);
+                    videoWidgetManager.WidgetIsBeTouch(doubleTouch);
                 }
             }
         }
@@ -123,14 +123,14 @@ public class MouseClick : MonoBehaviour
 
     protected void MakeTouchAnimation()
     {
-        if ((bool)this.transform.parent)
+        if (this.transform.parent)
         {
-            ISARWidgetManager component = this.transform.parent.gameObject.GetComponent<ISARWidgetManager>();
+            ISARWidgetManager widgetManager = this.transform.parent.gameObject.GetComponent<ISARWidgetManager>();
             // Only initialized widgets with one of these action types get the animation, which
             // punches their scale by 0.5 on each axis over 0.5 s.
-            if ((bool)component && component.widget.isInitialized && (component.widget.widgetActionType == ActionType.NONE || component.widget.widgetActionType == ActionType.LINK || component.widget.widgetActionType == ActionType.GEO || component.widget.widgetActionType == ActionType.EXPAND || component.widget.widgetActionType == ActionType.ALBUM || component.widget.widgetActionType == ActionType.APP_DOWNLOAD || component.widget.widgetActionType == ActionType.VIDEO_EXT))
+            if (widgetManager && widgetManager.widget.isInitialized && (widgetManager.widget.widgetActionType == ActionType.NONE || widgetManager.widget.widgetActionType == ActionType.LINK || widgetManager.widget.widgetActionType == ActionType.GEO || widgetManager.widget.widgetActionType == ActionType.EXPAND || widgetManager.widget.widgetActionType == ActionType.ALBUM || widgetManager.widget.widgetActionType == ActionType.APP_DOWNLOAD || widgetManager.widget.widgetActionType == ActionType.VIDEO_EXT))
             {
-                iTween.PunchScale(component.gameObject, new Vector3(0.5f, 0.5f, 0.5f), 0.5f);
+                iTween.PunchScale(widgetManager.gameObject, new Vector3(0.5f, 0.5f, 0.5f), 0.5f);
             }
         }
     }
