@@ -160,13 +160,13 @@ public class ISARDerivedManager : ISARManager
     public void PlayWeatherSound(string parameters)
     {
         string[] weatherAndSound = parameters.Split('*');
-        string weatherName = weatherAndSound[0];
+        string weatherSound = weatherAndSound[0];
         string tStr = weatherAndSound[1];
 
         ISARWeatherController tWeatherController = gameObject.GetComponent<ISARWeatherController>();
         if (tWeatherController)
         {
-            tWeatherController.PlayEffectSound(weatherName.Contains("true"), bool.Parse(tStr));
+            tWeatherController.PlayEffectSound(weatherSound.Contains("true"), bool.Parse(tStr));
         }
     }
 

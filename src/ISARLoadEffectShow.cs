@@ -51,7 +51,7 @@ public class ISARLoadEffectShow : MonoBehaviour {
     private GameObject[] tempEffectList = new GameObject[3];
 
     // 1 , 2, 3
-    private int gap = 0;
+    private int stage = 0;
 
     // 进度条，默认传进的进度
     private float percent = 0;
@@ -97,7 +97,7 @@ public class ISARLoadEffectShow : MonoBehaviour {
             if (isRun && percent < 98) {
                 percent++;
 
-                if (gap == 2) {
+                if (stage == 2) {
                     ISARPercentVal percentVal = Effect.GetComponent<ISARPercentVal>();
                     if (percentVal != null) {
                         percentVal.SetPercent(percent);
@@ -113,13 +113,13 @@ public class ISARLoadEffectShow : MonoBehaviour {
     /// 开始特效
     /// </summary>
     private void beginEffect() {
-        // effectList must hold at least three prefabs, one per stage. Slot gap - 1 of
-        // tempEffectList caches the instance for stage gap.
-        gap = 1;
+        // effectList must hold at least three prefabs, one per stage. Slot stage - 1 of
+        // tempEffectList caches the instance for that stage.
+        stage = 1;
         isRun = true;
 
-        if (tempEffectList[gap - 1] != null) {
-            Effect = tempEffectList[gap - 1];
+        if (tempEffectList[stage - 1] != null) {
+            Effect = tempEffectList[stage - 1];
         } else {
             Effect = GameObject.Instantiate(effectList[0]);
             Effect.transform.SetParent(this.transform.parent);
@@ -127,8 +127,8 @@ public class ISARLoadEffectShow : MonoBehaviour {
             Effect.transform.localScale = new Vector3(1, 1, 1);
         }
         Effect.SetActive(true);
-        if (tempEffectList[gap - 1] == null) {
-            tempEffectList[gap - 1] = Effect;
+        if (tempEffectList[stage - 1] == null) {
+            tempEffectList[stage - 1] = Effect;
         }
 
         // 如果进度已经100%了。就直接播放结束动画
@@ -150,15 +150,15 @@ public class ISARLoadEffectShow : MonoBehaviour {
         }
         // 如果是第一次播放
         else {
-            gap = 2;
+            stage = 2;
 
             if (Effect != null) {
                 Effect.SetActive(false);
                 Effect = null;
             }
 
-            if (tempEffectList[gap - 1] != null) {
-                Effect = tempEffectList[gap - 1];
+            if (tempEffectList[stage - 1] != null) {
+                Effect = tempEffectList[stage - 1];
             } else {
                 Effect = GameObject.Instantiate(effectList[1]);
                 Effect.transform.SetParent(this.transform.parent);
@@ -170,8 +170,8 @@ public class ISARLoadEffectShow : MonoBehaviour {
             Effect.transform.localScale = new Vector3(1, 1, 1);
             Effect.SetActive(true);
             Effect.GetComponent<ISARPercentVal>().SetPercent(curPercent);
-            if (tempEffectList[gap - 1] == null) {
-                tempEffectList[gap - 1] = Effect;
+            if (tempEffectList[stage - 1] == null) {
+                tempEffectList[stage - 1] = Effect;
             }
             // 再次检查是否完成了动态
             if (curPercent >= 100) {
@@ -184,14 +184,14 @@ public class ISARLoadEffectShow : MonoBehaviour {
     private void endEffect() {
         // The closing stage stays up for 2.8 seconds before clearEffect runs, unless
         // CancelInvoke_ClearEffect cancels that call.
-        gap = 3;
+        stage = 3;
         if (Effect != null) {
             Effect.SetActive(false);
             Effect = null;
         }
 
-        if (tempEffectList[gap - 1] != null) {
-            Effect = tempEffectList[gap - 1];
+        if (tempEffectList[stage - 1] != null) {
+            Effect = tempEffectList[stage - 1];
         } else {
             Effect = GameObject.Instantiate(effectList[2]);
             Effect.transform.SetParent(this.transform.parent);
@@ -199,8 +199,8 @@ public class ISARLoadEffectShow : MonoBehaviour {
             Effect.transform.localScale = new Vector3(1, 1, 1);
         }
         Effect.SetActive(true);
-        if (tempEffectList[gap - 1] == null) {
-            tempEffectList[gap - 1] = Effect;
+        if (tempEffectList[stage - 1] == null) {
+            tempEffectList[stage - 1] = Effect;
         }
 
         // 这里有点特殊。由进度动画完成才会销毁进度条
@@ -226,7 +226,7 @@ public class ISARLoadEffectShow : MonoBehaviour {
         }
 
         // 开启特效
-        if (gap == 0) {
+        if (stage == 0) {
             beginEffect();
         }
 
@@ -236,7 +236,7 @@ public class ISARLoadEffectShow : MonoBehaviour {
             percent = val;
         }
 
-        if (gap == 2) {
+        if (stage == 2) {
             if (val >= 100) {
                 isRun = false;
                 endEffect();
@@ -253,7 +253,7 @@ public class ISARLoadEffectShow : MonoBehaviour {
     /// </summary>
     public void clearEffect() {
         if (isState) {
-            gap = 0;
+            stage = 0;
             percent = 0;
             curPercent = 0;
             lastTime = 0;

@@ -29,10 +29,10 @@ public abstract class ISARManager : MonoBehaviour {
     // 初始化AR信息
     public void InitISARData(string dataArray)
     {
-		string[] array = dataArray.Split ('&');
-		int screenScale = int.Parse (array[0]);
+		string[] values = dataArray.Split ('&');
+		int screenScale = int.Parse (values[0]);
         MyISARUnity.screenScale = screenScale;
-		MyISARUnity.androidSystemVersion = int.Parse (array[1]);
+		MyISARUnity.androidSystemVersion = int.Parse (values[1]);
     }
 
 	/**
@@ -150,9 +150,9 @@ public abstract class ISARManager : MonoBehaviour {
 		if (pause)
 		{
             //录屏暂停
-            ScreenRecordBehaviour visualVariate = GameObject.FindObjectOfType<ScreenRecordBehaviour>();
-            if (visualVariate != null)
-                visualVariate.StopScreenRecording();
+            ScreenRecordBehaviour screenRecorder = GameObject.FindObjectOfType<ScreenRecordBehaviour>();
+            if (screenRecorder != null)
+                screenRecorder.StopScreenRecording();
 		}
 	}
 

@@ -269,8 +269,8 @@ public class ISARTouchEvent : MonoBehaviour {
         {
             // The object must also carry an ISARTouchScaleModel, which turns the pixel change into
             // a new target scale.
-            var _luaComponent = this.gameObject.GetComponent<ISARTouchScaleModel>();
-            _luaComponent.setScaleData(subGap);
+            var scaleModel = this.gameObject.GetComponent<ISARTouchScaleModel>();
+            scaleModel.setScaleData(subGap);
 
             return true;
         }

@@ -254,13 +254,13 @@ public class ISARWidget {
 			}
 
 			//计算本地地址widgetURL
-			string mdF = (string)widgetData ["md5"];
-			if (mdF != null && pageAssetBundle != null && pageAssetBundle.Contains (mdF)) {
-				AssetBundleRequest asyncAssetRequest = pageAssetBundle.LoadAssetAsync (mdF, typeof(Texture2D));
+			string imageMD5 = (string)widgetData ["md5"];
+			if (imageMD5 != null && pageAssetBundle != null && pageAssetBundle.Contains (imageMD5)) {
+				AssetBundleRequest asyncAssetRequest = pageAssetBundle.LoadAssetAsync (imageMD5, typeof(Texture2D));
 				yield return asyncAssetRequest;
 				widgetTexture = (Texture2D)asyncAssetRequest.asset;
 			} else {
-				resourceURL = MyISARUnity.ResourceURLLocal (mdF);
+				resourceURL = MyISARUnity.ResourceURLLocal (imageMD5);
 				bool isBreak = false;
 				for (int i = 0; i < 2; ++i) {
 					WWW imageRequest = new WWW (resourceURL);
@@ -269,13 +269,13 @@ public class ISARWidget {
 						isBreak = true;
 						widgetTexture = imageRequest.texture;
 						if (MyISARUnity.URLIsRemote (resourceURL)) {
-							resourceURL = MyISARUnity.GetResourceSavePath (mdF, resourceURL);
+							resourceURL = MyISARUnity.GetResourceSavePath (imageMD5, resourceURL);
 							MyISARUnity.WriteTextureToFile (imageRequest.texture, resourceURL);
 						}
 						loadError = string.Empty;
 					} else {
 						loadError = imageRequest.error;
-						resourceURL = MyISARUnity.GetResourceURLWithMD5 (mdF);
+						resourceURL = MyISARUnity.GetResourceURLWithMD5 (imageMD5);
 					}
 					imageRequest.Dispose ();
 					imageRequest = null;
@@ -413,20 +413,20 @@ public class ISARWidget {
 			}
 			yield return widgetObject;
 
-			string mdC = (string)widgetData ["md5"];
-			string resourcePath = MyISARUnity.ResourceURLLocal (mdC);
+			string musicMD5 = (string)widgetData ["md5"];
+			string resourcePath = MyISARUnity.ResourceURLLocal (musicMD5);
 			if (MyISARUnity.URLIsRemote (resourcePath)) {
 				bool isBreak = false;
 				for (int i = 0; i < 2; ++i) {
 					WWW musicRequest = new WWW (resourcePath);
 					yield return musicRequest;
 					if (musicRequest.error == null) {
-						resourcePath = MyISARUnity.GetResourceSavePath (mdC, resourcePath);
+						resourcePath = MyISARUnity.GetResourceSavePath (musicMD5, resourcePath);
 						MyISARUnity.WriteDataToFile (resourcePath, musicRequest.bytes);
 						loadError = string.Empty;
 						isBreak = true;
 					} else {
-						resourcePath = MyISARUnity.GetResourceURLWithMD5 (mdC);
+						resourcePath = MyISARUnity.GetResourceURLWithMD5 (musicMD5);
 						loadError = musicRequest.error;
 					}
 					musicRequest.Dispose ();
@@ -581,11 +581,11 @@ public class ISARWidget {
 			}
 			yield return widgetObject;
 
-			string labelC = (string)widgetData ["label"];
-			int labelFontSizeC = (int)widgetData ["font_size"];
+			string label = (string)widgetData ["label"];
+			int labelFontSize = (int)widgetData ["font_size"];
 			double textW = (double)widgetData ["width"];
 			double textH = (double)widgetData ["height"];
-			widgetTexture = UnityToPlatform.ActiveISARDrawTextControl (labelC, labelFontSizeC, (int)textW, (int)textH, widgetStartColor);
+			widgetTexture = UnityToPlatform.ActiveISARDrawTextControl (label, labelFontSize, (int)textW, (int)textH, widgetStartColor);
 			yield return widgetTexture;
 			break;
 
