@@ -220,7 +220,7 @@ public abstract class ISARBehaviour : MonoBehaviour
         if (currentScreenWith > preferScreenWith)
         {
             int currentScreenHeight = Screen.currentResolution.height;
-            int preferScreenHeight = Mathf.FloorToInt((float)(currentScreenHeight * preferScreenWith / currentScreenWith));
+            int preferScreenHeight = Mathf.FloorToInt(currentScreenHeight * preferScreenWith / currentScreenWith);
             if (preferScreenHeight % 2 != 0)
             {
                 preferScreenHeight++;

@@ -172,7 +172,7 @@ public abstract class ISARManager : MonoBehaviour {
 	private IEnumerator StartThemeFromCacheAsync(string themeInfo)
 	{
 		Debug.LogFormat ("{0}  :StartThemeFromCacheAsync 不跟踪",this.name);
-        if ((int)MyISARUnity.arStatus> (int)ARThemeStatus.STATUS_SEARCH)
+        if (MyISARUnity.arStatus > ARThemeStatus.STATUS_SEARCH)
         {
 			DestroyThemeObject();
 			ResetThemeDataStatus();
@@ -226,7 +226,7 @@ public abstract class ISARManager : MonoBehaviour {
     {
 		Debug.LogFormat ("{0}  :StartThemeFromSearch初始化主题从检索信息 跟踪",this.name);
 		//添加判断,如果有主题则销毁之前的主题
-		if ((int)MyISARUnity.arStatus>(int)ARThemeStatus.STATUS_SEARCH)
+		if (MyISARUnity.arStatus>ARThemeStatus.STATUS_SEARCH)
 		{
 			DestroyThemeObject();
 			ResetARStatus();
@@ -272,7 +272,7 @@ public abstract class ISARManager : MonoBehaviour {
 	{
 		Debug.LogFormat ("{0}  :StartThemeFromOther初始化主题从随便看看等",this.name);
 		//添加判断,如果有主题则销毁之前的主题
-		if ((int)MyISARUnity.arStatus>(int)ARThemeStatus.STATUS_SEARCH)
+		if (MyISARUnity.arStatus>ARThemeStatus.STATUS_SEARCH)
 		{
 			DestroyThemeObject();
 			ResetARStatus();
@@ -315,7 +315,7 @@ public abstract class ISARManager : MonoBehaviour {
 	{
 		Debug.LogFormat ("{0}  :InitARTheme",this.name);
         //添加判断,如果有主题则销毁之前的主题
-        if ((int)MyISARUnity.arStatus>(int)ARThemeStatus.STATUS_SEARCH)
+        if (MyISARUnity.arStatus>ARThemeStatus.STATUS_SEARCH)
         {
             DestroyThemeObject();
             ResetARStatus();

@@ -112,7 +112,7 @@ public abstract class ISARPageManager : MonoBehaviour {
 	public void MakePageDisappearAnaimation(List<WidgetGroupAnimation> widgetGroupAnimation){
 		
 		for(int i = 0; i < widgetGroupAnimation.Count; i++){
-			WidgetGroupAnimation groupAnimation = (WidgetGroupAnimation)widgetGroupAnimation[i];
+			WidgetGroupAnimation groupAnimation = widgetGroupAnimation[i];
 			groupAnimation.delayTime = groupAnimation.startTime;
 			ISARAnimation.MakeAnimation(gameObject, groupAnimation);	
 			
@@ -186,7 +186,7 @@ public abstract class ISARPageManager : MonoBehaviour {
 					pageDisappearAnimations.Add(groupAnimation);
 					
 					for(int j = 0;j < groupAnimation.widgetAnimationGroup.Count; j++){
-						WidgetBaseAnimation widgetBaseAnimation = (WidgetBaseAnimation)groupAnimation.widgetAnimationGroup[j];
+						WidgetBaseAnimation widgetBaseAnimation = groupAnimation.widgetAnimationGroup[j];
 						if(widgetBaseAnimation.animationType == AnimationType.SCALE){
 							if(moveType < MoveType.MOVE_SCALE){
 								moveType = MoveType.MOVE_SCALE;
@@ -354,7 +354,7 @@ public abstract class ISARPageManager : MonoBehaviour {
 			StopPage();
 			
 			for(int i = 0; i < widgetsArray.Count;i++){					
-				GameObject widget = (GameObject)widgetsArray[i];
+				GameObject widget = widgetsArray[i];
 				if(widget != null){
 					Destroy(widget);
 					widget = null;
@@ -372,7 +372,7 @@ public abstract class ISARPageManager : MonoBehaviour {
 		
 		if(widgetsArray != null && widgetsArray.Count > 0){
 			for(int i = 0; i < widgetsArray.Count;i++){				
-				GameObject widget = (GameObject)widgetsArray[i];
+				GameObject widget = widgetsArray[i];
 				
 				if(widget != null){
 					if(!widget.activeInHierarchy){
@@ -419,7 +419,7 @@ public abstract class ISARPageManager : MonoBehaviour {
 			StopPage();
 			
 			for(int i = 0; i < widgetsArray.Count;i++){				
-				GameObject widget = (GameObject)widgetsArray[i];
+				GameObject widget = widgetsArray[i];
 				
 				if(widget != null){
 					ISARWidgetManager widgetManager = widget.GetComponent<ISARWidgetManager>();
@@ -430,7 +430,7 @@ public abstract class ISARPageManager : MonoBehaviour {
 			}
 			
 			for(int i = 0; i < widgetsArray.Count;i++){				
-				GameObject widget = (GameObject)widgetsArray[i];
+				GameObject widget = widgetsArray[i];
 				
 				if(widget != null){
 					ISARWidgetManager widgetManager = widget.GetComponent<ISARWidgetManager>();
@@ -449,7 +449,7 @@ public abstract class ISARPageManager : MonoBehaviour {
 		bool appearAnimationComplete = true;
 		
 		for(int i = 0; i < widgetsArray.Count; i++){
-			GameObject groupWidget = (GameObject)widgetsArray[i];
+			GameObject groupWidget = widgetsArray[i];
 			if(groupWidget != null){
 				ISARWidgetManager widgetManager = groupWidget.GetComponent<ISARWidgetManager>();
 				if(widgetManager && !widgetManager.widget.isTriggerWidget && widgetManager.isAppearAnimationsPlaying){	//不是trigger的,慢慢显示(和isAppearAnimationsPlaying配合)
@@ -469,7 +469,7 @@ public abstract class ISARPageManager : MonoBehaviour {
 		bool disappearAnimationComplete = true;
 		
 		for(int i = 0; i < widgetsArray.Count; i++){
-			GameObject groupWidget = (GameObject)widgetsArray[i];
+			GameObject groupWidget = widgetsArray[i];
 			if(groupWidget != null){
 				ISARWidgetManager widgetManager = groupWidget.GetComponent<ISARWidgetManager>();
 				if(widgetManager && widgetManager.widget.isInitialized && widgetManager.isDisappearAnimationsPlaying){//有Initialized的去排除,保证是自己的widget							

@@ -588,7 +588,7 @@ public class ISARThemeDerivedManager : ISARThemeManager
 		transform.localScale = new Vector3 (1, 1, 1);
 		transform.localEulerAngles = new Vector3(0 , 0 ,0);
 		
-		GameObject visible = ((ISARDerivedBehaviour)ISARDerivedBehaviour.Instance).gameObject ;
+		GameObject visible = ISARDerivedBehaviour.Instance.gameObject ;
 		
 		if (MyISARUnity.trackingStatus == TrackingStatus.TRACKING ) {
 			#region using_iTween

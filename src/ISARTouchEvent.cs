@@ -158,7 +158,7 @@ public class ISARTouchEvent : MonoBehaviour {
 
 
                     Vector3 vec3 = this.transform.position;
-                    Vector2 screenPos = (Vector2)Camera.main.WorldToScreenPoint(this.transform.position);
+                    Vector2 screenPos = Camera.main.WorldToScreenPoint(this.transform.position);
                     
                     Vector3 worldPos = getWorldPos(pos);
                     Vector3 distance1 = worldPos - vec3;

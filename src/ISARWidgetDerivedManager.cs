@@ -236,7 +236,7 @@ public class ISARWidgetDerivedManager : ISARWidgetManager{
 
 	void CustomTouchAction(){
 
-		switch((ActionType)widget.widgetActionType){
+		switch(widget.widgetActionType){
 		case ActionType.VIDEO:
 
 			break;

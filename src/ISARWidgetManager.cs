@@ -164,7 +164,7 @@ public abstract class ISARWidgetManager : MonoBehaviour {
                 {
                     resourcePath = MyISARUnity.GetResourceURLWithMD5(resourceMD5, false);
                 }
-                if (!(musicRequest == null)) {
+                if (musicRequest != null) {
                     musicRequest.Dispose();
                     musicRequest = null;
                 }
@@ -277,8 +277,8 @@ public abstract class ISARWidgetManager : MonoBehaviour {
                     //通过组件id查找到组件GameObject
                     for (int j = 0; j < pageManager.widgetsArray.Count; j++)
                     {
-                        GameObject tempWidget = (GameObject)pageManager.widgetsArray[j];
-                        ISARWidgetManager tempWidgetManager = (ISARWidgetManager)tempWidget.GetComponent<ISARWidgetManager>();
+                        GameObject tempWidget = pageManager.widgetsArray[j];
+                        ISARWidgetManager tempWidgetManager = tempWidget.GetComponent<ISARWidgetManager>();
                         if (tempWidgetManager.widget.widgetID.Equals(triggerWidgetID))
                         {
                             if (triggerAction.widgetTriggerAnimations != null && triggerAction.widgetTriggerAnimations.Count > 0)
@@ -509,7 +509,7 @@ public abstract class ISARWidgetManager : MonoBehaviour {
 					transform.localScale = ISARVector3.nonzero( widget.widgetScaleStart);
 
 				} else {
-					if ((bool)ISARDerivedManager.Instance) {
+					if (ISARDerivedManager.Instance) {
 						ISARDerivedManager.Instance.EnableModelLight(widget.lightIntensity);
 					}
 
