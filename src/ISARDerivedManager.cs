@@ -276,20 +276,17 @@ public class ISARDerivedManager : ISARManager
     /// <param name="parameters">true 启动移动手势， false 关闭移动手势</param>
     public void ARThemeIsSupportMove(string parameters)
     {
-        bool flag = bool.Parse(parameters);
-        MyISARUnity.fingerIsCanDrag = flag;
+        MyISARUnity.fingerIsCanDrag = bool.Parse(parameters);
     }
 
     public void ARThemeIsSupportScale(string parameters)
     {
-        bool flag = bool.Parse(parameters);
-        MyISARUnity.fingerIsCanScale = flag;
+        MyISARUnity.fingerIsCanScale = bool.Parse(parameters);
 
     }
     public void ARThemeIsSupportRotate(string parameters)
     {
-        bool flag = bool.Parse(parameters);
-        MyISARUnity.fingerIsCanRotate = flag;
+        MyISARUnity.fingerIsCanRotate = bool.Parse(parameters);
     }
 
     /// <summary>
@@ -306,12 +303,12 @@ public class ISARDerivedManager : ISARManager
     //设置 支持 自由模式 开关
     public void ARThemeIsSupportFreeMode(string parameters)
     {
-        bool flag = bool.Parse(parameters);
-        ISARDerivedBehaviour.Instance.isSupportFreeMode = flag;
+        bool isSupport = bool.Parse(parameters);
+        ISARDerivedBehaviour.Instance.isSupportFreeMode = isSupport;
         GyroController tGyroController = gameObject.GetComponent<GyroController>();
         if (tGyroController != null && tGyroController.enabled)
         {
-            tGyroController.EnableGyro = flag;
+            tGyroController.EnableGyro = isSupport;
         }
     }
     public void SetSaveDataPath(string str)

@@ -80,7 +80,7 @@ public class ISARVideoPlayer : MonoBehaviour {
 		mIconObject.GetComponent<Renderer>().enabled = false;
 		
 		if (mIconObject.GetComponent<MouseClick>() == null) {
-			MouseClick s = mIconObject.AddComponent<MouseClick>();
+			mIconObject.AddComponent<MouseClick>();
 		}
 	}
 

@@ -811,10 +811,9 @@ public class ISARWidget {
 								widgetGroupAnimation.soundEffectClip = musicRequest.audioClip;
 								if (widgetGroupAnimation.soundEffectClip != null) {
 									if (MyISARUnity.URLIsRemote (resourcePath)) {
-										string resourcePath2 = MyISARUnity.GetResourceSavePath (resourceMD5, resourcePath);
-										resourcePath = resourcePath2;
+										resourcePath = MyISARUnity.GetResourceSavePath (resourceMD5, resourcePath);
 										widgetGroupAnimation.soundEffectURL = resourcePath;
-										MyISARUnity.WriteDataToFile (resourcePath2, musicRequest.bytes);
+										MyISARUnity.WriteDataToFile (resourcePath, musicRequest.bytes);
 									}
 									isBreak = true;
 								}
@@ -856,10 +855,9 @@ public class ISARWidget {
 								widgetGroupAnimation.soundEffectClip = musicRequest.audioClip;
 								if (widgetGroupAnimation.soundEffectClip != null) {
 									if (MyISARUnity.URLIsRemote (resourcePath)) {
-										string resourcePath2 = MyISARUnity.GetResourceSavePath (resourceMD5, resourcePath);
-										resourcePath = resourcePath2;
+										resourcePath = MyISARUnity.GetResourceSavePath (resourceMD5, resourcePath);
 										widgetGroupAnimation.soundEffectURL = resourcePath;
-										MyISARUnity.WriteDataToFile (resourcePath2, musicRequest.bytes);
+										MyISARUnity.WriteDataToFile (resourcePath, musicRequest.bytes);
 									}
 									isBreak = true;
 								}
@@ -941,8 +939,7 @@ public class ISARWidget {
 							TriggerAction tempTriggerAction = new TriggerAction ();
 							IDictionary triggerDataDic = triggerData.EnsureDictionary ();
 							if (triggerDataDic.Contains ("widget_id")) {
-								string widgetIdC = (string)triggerData ["widget_id"];
-								tempTriggerAction.triggerWidgetID = widgetIdC;
+								tempTriggerAction.triggerWidgetID = (string)triggerData ["widget_id"];
 							}
 											
 							//生成一组动画类
