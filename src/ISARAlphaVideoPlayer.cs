@@ -70,7 +70,7 @@ public class ISARAlphaVideoPlayer : MonoBehaviour {
                 }
             }else if(!mIsPrepared){
                 var ret = mVideoPlayer.UpdateAlphaVideoPlayerData();
-                if((int)ret >=2){
+                if(ret >= AlphaVideoPlayHelper.MediaPlayState.READY){
                     //设置视频Texture，并将material的纹理设置为该texture
                     InitVideoTexture();
 

@@ -58,7 +58,7 @@ public class ISARFingerGestures {
 		float angle = Mathf.Max( Mathf.Clamp01(tolerance) * 22.5f, 0.0001f );
 
 		// should be in [0,360] range, measured starting from right direction and spinning counter-clockwise
-		float a = NormalizeAngle360( 57.29578f * Mathf.Atan2( dir.y, dir.x ) );
+		float a = NormalizeAngle360( Mathf.Rad2Deg * Mathf.Atan2( dir.y, dir.x ) );
 		
 		if( a >= (360-22.5f))
 			a -= 360f;

@@ -349,7 +349,7 @@ public abstract class ISARManager : MonoBehaviour {
 
         }else
         {
-            bool isLost = MyISARUnity.trackingStatus == default(TrackingStatus) ? true : false;
+            bool isLost = MyISARUnity.trackingStatus == TrackingStatus.LOST ? true : false;
             if (ISARThemeDerivedManager.Instance)
             {
                 ISARThemeDerivedManager.Instance.BeginTouchFinger(isLost);

@@ -316,7 +316,7 @@ public class ISARWeatherController : MonoBehaviour {
                     }
                 }
             }
-            if (index == 2)
+            if (index == (int)WeatherType.Sunny)
             {
                 //不是第一帧静止动态打开效果，
                 float val = transform.localEulerAngles.y;

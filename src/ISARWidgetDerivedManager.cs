@@ -339,7 +339,7 @@ public class ISARWidgetDerivedManager : ISARWidgetManager{
 			break;
 		case ActionType.NOWDIGETS_ACTION:
 
-			int actionType = 19;
+			int actionType = (int)ActionType.NOWDIGETS_ACTION;
 			string jsonString = "{\"url\": \"\", \"type\": " + actionType + "}";
 			StartCoroutine(ActiveTouchAction(jsonString));
 
