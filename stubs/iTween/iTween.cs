@@ -1,4 +1,4 @@
-// Stands in for the iTween tweening plug-in; written from the project's callers (shared/GAPS.md section b).
+// Stands in for the iTween tweening plug-in; written from the project's callers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
